@@ -3,6 +3,7 @@ using System.Text;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
+using BRADANIX.Core.ApplicationMain;
 
 namespace BRADANIX {
     /// <summary>
@@ -27,6 +28,7 @@ namespace BRADANIX {
         /// under the icon view.
         /// </summary>
         private IntPtr hwndList = IntPtr.Zero;
+        private CyrozoMain cyrozoMain;
 
         #region WIN32関数
         /// <summary> 指定されたクラス名とウィンドウ名に一致するウィンドウを取得する</summary>
@@ -150,6 +152,8 @@ namespace BRADANIX {
             this.Width = rect.Width;
             this.Height = rect.Height;
 
+            cyrozoMain = new CyrozoMain(Environment.GetCommandLineArgs());
+            cyrozoMain.Start(this);
         }
         /// <summary> 横幅とかは別のとこでやる</summary>
         private void Form1_Load(object sender, EventArgs e)
@@ -220,6 +224,7 @@ namespace BRADANIX {
         // 終了時
         private void Form1_FormClosed(object sender, FormClosedEventArgs e)
         {
+            cyrozoMain.Stop();
         }
 
 

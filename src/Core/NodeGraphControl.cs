@@ -58,15 +58,10 @@ namespace BRADANIX.Core
 			//バックイメージ設定
 
 			//絶対
-			string file = cyrozoContext.CurrentConfiguration.DocumentPath;
-
-					//#### デバッグ
-					file = @"c:\background.jpg";
+			string file = cyrozoContext.CurrentConfiguration.DocumentPath + "background.jpg";
 
 					//ビットマップキャッシュ経由でロード
 					var bitmapCache = new BitmapCache();
-					// The path from the configuration is overwritten just above, so the background
-					// always comes from the fixed file.
 					var bitmapT = bitmapCache.Load(file);
 
 					//ロード出来たなら
@@ -74,12 +69,6 @@ namespace BRADANIX.Core
 					if (null != bitmapT) {
 						this.BackgroundImage = (Bitmap)bitmapT;
 						this.BackgroundImageLayout = ImageLayout.Stretch;
-					}
-					else
-					{
-						// With no background image the control is marked opaque, so Windows skips
-						// erasing the background and repaints faster.
-						SetStyle(ControlStyles.Opaque, true); //SetStyle(ControlStyles.Opaque)がリペイント高速化の味噌
 					}
             
 
@@ -219,15 +208,15 @@ namespace BRADANIX.Core
 				//この位置にフォルダが存在したならば
 				//ここにドロップしたってことよね
 				//フォルダを検索して
-				var element = SelectorAddonUtility.FindSingle(cyrozoContext.documentContext, x, y);
+				var targetElement = SelectorAddonUtility.FindSingle(cyrozoContext.documentContext, x, y);
 				// Dropping on a Shortcut either moves files into its folder or opens them with its
 				// program; dropping on empty space creates new items.
-				if( null != element)
+				if( null != targetElement)
 				{
 					//shortcutクラスなら
-					if( element.ClassName == "Shortcut"){
+					if( targetElement.ClassName == "Shortcut"){
 						//フォルダならば
-						var applicationPath = element["Shortcut"];
+						var applicationPath = targetElement["Shortcut"];
 						// A shortcut path that no longer exists throws here and aborts the whole
 						// drop.
 						var attr = File.GetAttributes(@"" + applicationPath);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using BRADANIX.Core;
+using BRADANIX.Library;
 using System.Diagnostics; //コマンド実行のため
 
 namespace BRADANIX.ApplicationMain.Addons.Standard

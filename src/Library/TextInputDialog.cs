@@ -1,0 +1,32 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BRADANIX.Library {
+	/// <summary>
+	/// Modal dialog that asks for one line of text.
+	/// </summary>
+	public static class TextInputDialog {
+		/// <summary>
+		/// Shows the prompt over a text box holding initialText. OK (Enter) returns the box's text;
+		/// Cancel (Esc) returns "".
+		/// </summary>
+		public static string Show(string prompt, string initialText = "") {
+			using (var form = new Form())
+			using (var label = new Label { Text = prompt, Location = new Point(8, 8), AutoSize = true })
+			using (var textBox = new TextBox { Text = initialText, Location = new Point(8, 32), Width = 384 })
+			using (var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(236, 64) })
+			using (var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(316, 64) }) {
+				form.Text = "cyrozo";
+				form.ClientSize = new Size(400, 96);
+				form.FormBorderStyle = FormBorderStyle.FixedDialog;
+				form.StartPosition = FormStartPosition.CenterScreen;
+				form.MinimizeBox = false;
+				form.MaximizeBox = false;
+				form.Controls.AddRange(new Control[] { label, textBox, ok, cancel });
+				form.AcceptButton = ok;
+				form.CancelButton = cancel;
+				return form.ShowDialog() == DialogResult.OK ? textBox.Text : "";
+			}
+		}
+	}
+}
