@@ -14,6 +14,7 @@ namespace BRADANIX.Core.ApplicationMain
         NodeGraphControl nodeGraphControl1;
         SystemCommands systemCommands;
         CyrozoContext cyrozoContext;
+        Form hostForm;
 
         /// <summary>
         /// Instance returns _Instance, which nothing in this class assigns.
@@ -47,8 +48,8 @@ namespace BRADANIX.Core.ApplicationMain
             String DocumentPath = Path.GetDirectoryName(DocumentFilePath);
 
             configuration.DocumentFile = DocumentFilePath; // ドキュメントファイル
-            configuration.DocumentPath = DocumentPath+@"\"; // ドキュメントのパス
-            configuration.ImagePath = DocumentPath + @"\Images\";  // 画像のパス
+            configuration.DocumentPath = DocumentPath + Path.DirectorySeparatorChar; // ドキュメントのパス
+            configuration.ImagePath = Path.Combine(DocumentPath, "Images") + Path.DirectorySeparatorChar;  // 画像のパス
         }
 
         /// <summary>
@@ -56,6 +57,7 @@ namespace BRADANIX.Core.ApplicationMain
         /// </summary>
         public void Start(Form hostForm)
         {
+            this.hostForm = hostForm;
             ///--------------------------------------------------------
             /// インスタンス作成
             ///--------------------------------------------------------
@@ -218,6 +220,7 @@ namespace BRADANIX.Core.ApplicationMain
             CommandManager.Instance.Add(new Command("Selected.Bottom", "Selected", "選択中のオブジェクトを下寄せします。", new Command.CommandImplements(systemCommands.Command_Selected_Bottom)));
             CommandManager.Instance.Add(new Command("Selected.TargetZoom", "Selected", "選択中のオブジェクトを拡大表示します。", new Command.CommandImplements(systemCommands.Command_Selected_Zoom)));
             CommandManager.Instance.Add(new Command("ShowPopup", "Selected", "Windowsデスクトップの右クリックメニューを表示します。", new Command.CommandImplements(systemCommands.Command_ShowPopup)));
+            CommandManager.Instance.Add(new Command("PopupMenu.Show", "PopupMenu", "Windowsデスクトップの右クリックメニューを表示します。", context => ((MainForm)hostForm).ShowNativeDesktopContextMenu(context.documentContext.MousePosition.X, context.documentContext.MousePosition.Y)));
             // These three commands have no implementation; they name modes that the addons handle
             // through the key binds below.
             CommandManager.Instance.Add(new Command("View.Scroll", "View", "カメラを移動します。", null));
@@ -255,8 +258,8 @@ namespace BRADANIX.Core.ApplicationMain
             KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Next, "Camera2D.ZoomIn"));
             KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Prior, "Camera2D.ZoomOut"));
 
-            // A gesture with no strokes, an empty stroke string, is bound to "PopupMenu.Show", a
-            // command name that InitCommands does not register.
+            // A gesture with no strokes, an empty stroke string (a right click), shows the desktop's
+            // own context menu.
             GestureBindManager.Instance.GestureBindList.Add(new GestureBind("", "PopupMenu.Show"));
             // Each gesture is a string of stroke digits; opposite sequences such as "24" and "42"
             // map to opposite alignments.
