@@ -28,7 +28,6 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			// GetProperty.
 			appIconBmp = cyrozoContext.iconCache.Load(Exe);
 
-			fileName = System.IO.Path.GetFileName(@"" + Exe);
 			extend = System.IO.Path.GetExtension(@"" + Exe);
 			extend = extend.ToLower();
 
@@ -39,6 +38,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 		public override void Draw(DrawerContext drawerContext)
 		{
+			// Read on every draw, so a renamed file shows its new name at once.
+			fileName = System.IO.Path.GetFileName(@"" + Element.PropertyList["Shortcut"]);
+
 			var g = drawerContext.graphics;
 			var x = int.Parse( Element.GetProperty("x") );
 			var y = int.Parse( Element.GetProperty("y") );

@@ -18,9 +18,6 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 		{
 			base.Setup(cyrozoContext, documentElement);
 
-			//4# Element.PropertyList["Text"]; って最初に1行で書いちゃう
-			this.name = Element.PropertyList["Text"];
-
 			p = new Pen(Color.White, 2);
 
 			//効率化しないとPC壊れるのでこちらへ移管
@@ -29,6 +26,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 		public override void Draw(DrawerContext drawerContext)
 		{
+			//4# Element.PropertyList["Text"]; って最初に1行で書いちゃう
+			this.name = Element.PropertyList["Text"];
+
 			var g = drawerContext.graphics;
 			var x = int.Parse( Element.GetProperty("x") );
 			var y = int.Parse( Element.GetProperty("y") );

@@ -835,8 +835,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         {
             string name = sender.ToString();
 
-            // Commands are looked up by the item text; an unknown key does nothing.
-            if (CommandManager.Instance.CommandMap.ContainsKey(name))
+            // Commands are looked up by the item text; an unknown key, or a mode command with no
+            // implementation, does nothing.
+            if (CommandManager.Instance.CommandMap.ContainsKey(name) && CommandManager.Instance.CommandMap[name].Execute != null)
             {
                 MessageWidgetFactory.Instance.Message = CommandManager.Instance.CommandMap[name].Name;
 
@@ -870,9 +871,12 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         }
         public void Command_Camera_Home(BRADANIX.Core.CyrozoContext cyrozoContext)
         {
-            // The first registered camera is the home view; with no cameras the index throws.
-            cyrozoContext.cameraController.ExecAnimation(1.0f,
-                CameraManager.Instance._cameraList[0]);
+            // The first registered camera is the home view; with no cameras the view stays.
+            if (CameraManager.Instance._cameraList.Count > 0)
+            {
+                cyrozoContext.cameraController.ExecAnimation(1.0f,
+                    CameraManager.Instance._cameraList[0]);
+            }
         }
         
     }
