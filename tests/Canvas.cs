@@ -92,11 +92,14 @@ public sealed class Canvas : IDisposable
     /// <summary>
     /// An empty document, no saved views, nothing selected, and the camera at scale 1 with
     /// document 0,0 at the centre of the screen. The real pointer goes to the screen's far corner,
-    /// away from the form, so that it sends the form no mouse events of its own.
+    /// away from the form, and the events the form already had from it are handled, so that it moves
+    /// the mouse position the tests set no more.
     /// </summary>
     public void Reset()
     {
         System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", "mousemove 10000 10000") { UseShellExecute = false }).WaitForExit();
+        Thread.Sleep(200);
+        Ui(() => Application.DoEvents());
         Ui(() =>
         {
             foreach (var element in Document.ObjectList.ToList()) Document.Remove(element);
