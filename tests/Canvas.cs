@@ -123,10 +123,14 @@ public sealed class Canvas : IDisposable
         Ui(() => typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null).Invoke(Control, new object[] { args }));
     }
 
+    public void KeyDown(Keys key) { Raise("OnKeyDown", new KeyEventArgs(key)); }
+
+    public void KeyUp(Keys key) { Raise("OnKeyUp", new KeyEventArgs(key)); }
+
     public void Key(Keys key)
     {
-        Raise("OnKeyDown", new KeyEventArgs(key));
-        Raise("OnKeyUp", new KeyEventArgs(key));
+        KeyDown(key);
+        KeyUp(key);
     }
 
     public void Move(int x, int y, MouseButtons held = MouseButtons.None) { Raise("OnMouseMove", new MouseEventArgs(held, 0, x, y, 0)); }

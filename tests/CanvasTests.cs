@@ -126,12 +126,12 @@ public class CanvasTests
 
         canvas.Ui(() => camera.ViewScale = 1f);
         canvas.Move(400, 300);
-        canvas.Ui(() => canvas.Control.GetType().GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(canvas.Control, new object[] { new KeyEventArgs(Keys.ControlKey) }));
+        canvas.KeyDown(Keys.ControlKey);
         canvas.Move(500, 300);
         Assert.Equal(2f, camera.ViewScale, 3);
         canvas.Move(-1000, 300);
         Assert.Equal(0.05f, camera.ViewScale, 3);
-        canvas.Key(Keys.ControlKey);
+        canvas.KeyUp(Keys.ControlKey);
         canvas.Move(500, 300);
         Assert.Equal(0.05f, camera.ViewScale, 3);
     }
