@@ -83,6 +83,29 @@ public sealed class Canvas : IDisposable
         return element;
     }
 
+    /// <summary>
+    /// A PNG in the document folder: transparent but for a red top-left pixel.
+    /// </summary>
+    public string Picture(string name, int width, int height)
+    {
+        string path = Path.Combine(Folder, name);
+        using (var bitmap = new Bitmap(width, height))
+        {
+            bitmap.SetPixel(0, 0, Color.Red);
+            bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        return path;
+    }
+
+    public static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
     public Document Document { get { return Context.documentContext.document; } }
 
     public DocumentElement Named(string name) { return Ui(() => Document.ObjectList.FirstOrDefault(e => e.Name == name)); }

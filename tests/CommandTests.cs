@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using BRADANIX.Core;
@@ -138,15 +137,11 @@ public class CommandTests
     public void UploadGesturePostsTheDocumentAndEveryCachedPicture()
     {
         canvas.Reset();
-        string picture = Path.Combine(canvas.Folder, "upload.png");
-        using (var bitmap = new Bitmap(8, 6)) bitmap.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+        string picture = canvas.Picture("upload.png", 8, 6);
         canvas.Add(Canvas.Element("Picture", "P", 0, 0, 8, 6, "Picture", picture));
         string received = Path.Combine(canvas.Folder, "received");
 
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        int port = Canvas.FreePort();
         var server = Process.Start(new ProcessStartInfo("mono", "UploadServer.exe " + port + " \"" + received + "\"")
         {
             WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -18,22 +17,11 @@ public class DropTests
         this.canvas = canvas;
     }
 
-    string Picture(string name, int width, int height)
-    {
-        string path = Path.Combine(canvas.Folder, name);
-        using (var bitmap = new Bitmap(width, height))
-        {
-            bitmap.SetPixel(0, 0, Color.Red);
-            bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
-        }
-        return path;
-    }
-
     [Fact]
     public void DroppedFilesBecomePicturesFolderViewersAndShortcutsStacked()
     {
         canvas.Reset();
-        string picture = Picture("dropped.png", 20, 10);
+        string picture = canvas.Picture("dropped.png", 20, 10);
         string folder = Directory.CreateDirectory(Path.Combine(canvas.Folder, "dropped folder")).FullName;
         string file = Path.Combine(canvas.Folder, "notes.txt");
         File.WriteAllText(file, "notes");
@@ -76,11 +64,8 @@ public class DropTests
     public void DroppedImageUrlIsDownloadedAndOtherTextBecomesAText()
     {
         canvas.Reset();
-        byte[] png = File.ReadAllBytes(Picture("served.png", 30, 15));
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        byte[] png = File.ReadAllBytes(canvas.Picture("served.png", 30, 15));
+        int port = Canvas.FreePort();
         var server = new HttpListener();
         server.Prefixes.Add("http://127.0.0.1:" + port + "/");
         server.Start();
