@@ -11,11 +11,12 @@ namespace BRADANIX.Library {
 		/// Cancel (Esc) returns "".
 		/// </summary>
 		public static string Show(string prompt, string initialText = "") {
-			using (var form = new Form())
-			using (var label = new Label { Text = prompt, Location = new Point(8, 8), AutoSize = true })
-			using (var textBox = new TextBox { Text = initialText, Location = new Point(8, 32), Width = 384 })
-			using (var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(236, 64) })
-			using (var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(316, 64) }) {
+			// Disposing the form disposes the controls it holds.
+			using (var form = new Form()) {
+				var label = new Label { Text = prompt, Location = new Point(8, 8), AutoSize = true };
+				var textBox = new TextBox { Text = initialText, Location = new Point(8, 32), Width = 384 };
+				var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(236, 64) };
+				var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(316, 64) };
 				form.Text = "cyrozo";
 				form.ClientSize = new Size(400, 96);
 				form.FormBorderStyle = FormBorderStyle.FixedDialog;
