@@ -113,8 +113,8 @@ public sealed class Canvas : IDisposable
     public DocumentElement Add(DocumentElement element) { Ui(() => Document.Add(element)); return element; }
 
     /// <summary>
-    /// An empty document, no saved views, nothing selected, and the camera at scale 1 with
-    /// document 0,0 at the centre of the screen. The real pointer goes to the screen's far corner,
+    /// An empty document with its identity counter at 0, as a new one, no saved views, nothing
+    /// selected, and the camera at scale 1 with document 0,0 at the centre of the screen. The real pointer goes to the screen's far corner,
     /// away from the form, and the events the form already had from it are handled, so that it moves
     /// the mouse position the tests set no more.
     /// </summary>
@@ -126,6 +126,7 @@ public sealed class Canvas : IDisposable
         Ui(() =>
         {
             foreach (var element in Document.ObjectList.ToList()) Document.Remove(element);
+            Document.IdentityCounter = 0;
             CameraManager.Instance._cameraList.Clear();
             CameraManager.Instance.TargetCamera2D = null;
             Context.CurrentCamera2D.ViewScale = 1;

@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BRADANIX.Core;
 using Xunit;
 
 [Collection("canvas")]
@@ -60,11 +61,12 @@ public class DropTests
         Assert.Equal(2, canvas.Ui(() => canvas.Document.ObjectList.Count));
     }
 
-    [Fact]
-    public void DroppedImageUrlIsDownloadedAndOtherTextBecomesAText()
+    /// <summary>
+    /// Drops the http URL of a file served once from this machine, with no proxy.
+    /// </summary>
+    void DropServed(string file, int x, int y)
     {
-        canvas.Reset();
-        byte[] png = File.ReadAllBytes(canvas.Picture("served.png", 30, 15));
+        byte[] bytes = File.ReadAllBytes(file);
         int port = Canvas.FreePort();
         var server = new HttpListener();
         server.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -72,28 +74,58 @@ public class DropTests
         Task.Run(() =>
         {
             var context = server.GetContext();
-            context.Response.OutputStream.Write(png, 0, png.Length);
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         });
         IWebProxy proxy = WebRequest.DefaultWebProxy;
         try
         {
             WebRequest.DefaultWebProxy = null;
-            canvas.Drop(new DataObject(DataFormats.UnicodeText, "http://127.0.0.1:" + port + "/served.png"), 400, 300);
+            canvas.Drop(new DataObject(DataFormats.UnicodeText, "http://127.0.0.1:" + port + "/" + Path.GetFileName(file)), x, y);
         }
         finally
         {
             WebRequest.DefaultWebProxy = proxy;
             server.Close();
         }
+    }
+
+    string SavedFile(DocumentElement picture)
+    {
+        return picture["Picture"].Replace("$(DocumentImagePath)", Path.Combine(canvas.Folder, "Images") + "/");
+    }
+
+    [Fact]
+    public void DroppedImageUrlIsDownloadedAndOtherTextBecomesAText()
+    {
+        canvas.Reset();
+        DropServed(canvas.Picture("served.png", 30, 15), 400, 300);
         canvas.Drop(new DataObject(DataFormats.UnicodeText, "plain words"), 500, 300);
 
         var added = canvas.Ui(() => canvas.Document.ObjectList.ToArray());
         Assert.Equal(new[] { "Picture", "Text" }, added.Select(e => e.ClassName));
         Assert.StartsWith("$(DocumentImagePath)clipboard", added[0]["Picture"]);
-        string saved = added[0]["Picture"].Replace("$(DocumentImagePath)", Path.Combine(canvas.Folder, "Images") + "/");
-        using (var bitmap = new Bitmap(saved)) Assert.Equal(new[] { 30, 15, Color.Red.ToArgb() }, new[] { bitmap.Width, bitmap.Height, bitmap.GetPixel(0, 0).ToArgb() });
+        using (var bitmap = new Bitmap(SavedFile(added[0]))) Assert.Equal(new[] { 30, 15, Color.Red.ToArgb() }, new[] { bitmap.Width, bitmap.Height, bitmap.GetPixel(0, 0).ToArgb() });
         Assert.Equal(new[] { "30", "15" }, new[] { added[0]["w"], added[0]["h"] });
         Assert.Equal(new[] { "100", "0", "plain words" }, new[] { added[1]["x"], added[1]["y"], added[1]["Text"] });
+    }
+
+    [Fact]
+    public void ImageUrlDroppedAfterTheDocumentIsReadBackGoesToANewFile()
+    {
+        canvas.Reset();
+        DropServed(canvas.Picture("first.png", 30, 15), 400, 300);
+        string firstSaved = SavedFile(canvas.Ui(() => canvas.Document.ObjectList.Single()));
+        canvas.Ui(() => canvas.Document.Serialize(canvas.DocumentFile));
+
+        canvas.Reset();
+        canvas.Ui(() => canvas.Document.Deserialize(canvas.DocumentFile));
+        DropServed(canvas.Picture("second.png", 40, 20), 400, 300);
+
+        var pictures = canvas.Ui(() => canvas.Document.ObjectList.ToArray());
+        Assert.Equal(2, pictures.Length);
+        Assert.Equal(firstSaved, SavedFile(pictures[0]));
+        Assert.NotEqual(firstSaved, SavedFile(pictures[1]));
+        using (var bitmap = new Bitmap(firstSaved)) Assert.Equal(new Size(30, 15), bitmap.Size);
     }
 }

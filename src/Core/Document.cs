@@ -208,6 +208,7 @@ namespace BRADANIX.Core
                     {
                         Add(element);
                     }
+                    IdentityCounter = document.IdentityCounter;
 
                     return document;
                 }
