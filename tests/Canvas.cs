@@ -16,8 +16,9 @@ using Xunit;
 public class CanvasCollection : ICollectionFixture<Canvas> { }
 
 /// <summary>
-/// One started program per test process (its managers are process-wide): CyrozoMain.Start on an
-/// 800x600 form, run on its own UI thread. Its document starts with a Text and a Camera2D view.
+/// One started program per test process (its managers are process-wide): CyrozoMain.Start on a
+/// borderless 800x600 form, run on its own UI thread. Its document starts with a Text and a
+/// Camera2D view saved with its screen anchor at 500,300, off the control's centre.
 /// Input goes through the control's own event methods, so key binds, addons and commands are
 /// joined as the program joins them.
 /// </summary>
@@ -38,7 +39,7 @@ public sealed class Canvas : IDisposable
         DocumentFile = Path.Combine(Folder, "worldmemory.xml");
         var document = new Document();
         document.Add(Element("Text", "Loaded", 100, 50, 100, 30, "Text", "Loaded"));
-        document.Add(Element("Camera2D", "Start", 0, 0, 0, 0, "ViewX", "100", "ViewY", "50", "ViewScale", "2", "ScreenX", "400", "ScreenY", "300",
+        document.Add(Element("Camera2D", "Start", 0, 0, 0, 0, "ViewX", "100", "ViewY", "50", "ViewScale", "2", "ScreenX", "500", "ScreenY", "300",
             "DocumentX0", "-500", "DocumentY0", "-500", "DocumentX1", "-400", "DocumentY1", "-400"));
         document.Serialize(DocumentFile);
         using (var background = new Bitmap(16, 16))
@@ -51,7 +52,7 @@ public sealed class Canvas : IDisposable
         var started = new ManualResetEvent(false);
         var ui = new Thread(() =>
         {
-            Form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(800, 600) };
+            Form = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(800, 600) };
             Main = new CyrozoMain(new[] { "NodeGraph.exe", DocumentFile });
             Main.Start(Form);
             Control = (NodeGraphControl)Form.Controls[0];
@@ -183,10 +184,14 @@ public sealed class Canvas : IDisposable
         Raise("OnDoubleClick", EventArgs.Empty);
     }
 
+    /// <summary>
+    /// Drops at the control's point x,y, given to the event in screen coordinates as a drag gives
+    /// it; no mouse move comes with it.
+    /// </summary>
     public void Drop(DataObject data, int x, int y)
     {
-        Move(x, y);
-        Raise("OnDragDrop", new DragEventArgs(data, 0, x, y, DragDropEffects.All, DragDropEffects.All));
+        Point screen = Ui(() => Control.PointToScreen(new Point(x, y)));
+        Raise("OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.All));
     }
 
     public void Wheel(int delta) { Raise("OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta)); }

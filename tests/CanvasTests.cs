@@ -22,12 +22,10 @@ public class CanvasTests
     {
         Color background = canvas.FrameAtStart.GetPixel(700, 500);
         Assert.True(background.B > 200 && background.R < 60, "background.jpg is drawn stretched: " + background);
-        // The saved view puts document 100,50 at screen 400,300 at scale 2: the loaded text is there.
-        Assert.Equal(100f, canvas.CameraAtStart.ViewX);
-        Assert.Equal(50f, canvas.CameraAtStart.ViewY);
-        Assert.Equal(2f, canvas.CameraAtStart.ViewScale);
-        Assert.True(Canvas.WhitePixels(canvas.FrameAtStart, new Rectangle(400, 300, 200, 60)) > 50);
-        Assert.Equal(0, Canvas.WhitePixels(canvas.FrameAtStart, new Rectangle(0, 300, 390, 300)));
+        // The saved view puts document 100,50 at screen 500,300 at scale 2: the loaded text is there.
+        Assert.Equal(new[] { 100f, 50f, 2f, 500f }, new[] { canvas.CameraAtStart.ViewX, canvas.CameraAtStart.ViewY, canvas.CameraAtStart.ViewScale, canvas.CameraAtStart.ScreenX });
+        Assert.True(Canvas.WhitePixels(canvas.FrameAtStart, new Rectangle(500, 300, 200, 60)) > 50);
+        Assert.Equal(0, Canvas.WhitePixels(canvas.FrameAtStart, new Rectangle(0, 300, 490, 300)));
     }
 
     [Fact]
@@ -74,7 +72,9 @@ public class CanvasTests
         Script(Path.Combine(folder, "open.sh"), "row");
         canvas.Add(Canvas.Element("Shortcut", "S", 0, 0, 256, 32, "Shortcut", shortcut));
         canvas.Add(Canvas.Element("FolderViewer", "F", 0, 100, 256, 32, "Shortcut", folder));
+        canvas.Add(Canvas.Element("Shortcut", "Gone", 0, -100, 256, 32, "Shortcut", Path.Combine(canvas.Folder, "gone.sh")));
 
+        canvas.DoubleClick(410, 210);
         canvas.DoubleClick(410, 310);
         canvas.DoubleClick(410, 400 + 32 + 5);
 
@@ -113,6 +113,7 @@ public class CanvasTests
         var camera = canvas.Context.CurrentCamera2D;
         canvas.Wheel(120);
         Assert.Equal(1.1f, camera.ViewScale, 3);
+        Assert.Equal("Camera2D.ZoomIn", MessageWidgetFactory.Instance.Message);
         canvas.Key(Keys.Next);
         canvas.Wheel(-120);
         Assert.Equal(0.9f, camera.ViewScale, 3);
@@ -181,6 +182,17 @@ public class CanvasTests
         canvas.Key(Keys.B);
         Assert.Equal(new[] { "Second" }, canvas.Document.ObjectList.Where(e => e.ClassName == "Camera2D").Select(e => e.Name));
         Assert.Single(CameraManager.Instance._cameraList);
+    }
+
+    [Fact]
+    public void ViewSavedWithoutAScaleIsVisitedAtScaleOne()
+    {
+        canvas.Reset();
+        canvas.Add(Canvas.Element("Camera2D", "Old", 0, 0, 0, 0, "ViewX", "50", "ViewY", "0", "ScreenX", "400", "ScreenY", "300",
+            "DocumentX0", "-350", "DocumentY0", "-300", "DocumentX1", "450", "DocumentY1", "300"));
+        canvas.Key(Keys.Home);
+        canvas.WaitWhileAnimating();
+        Assert.Equal(new[] { 50f, 1f }, new[] { canvas.Context.CurrentCamera2D.ViewX, canvas.Context.CurrentCamera2D.ViewScale });
     }
 
     [Fact]

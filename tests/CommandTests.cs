@@ -119,7 +119,8 @@ public class CommandTests
     public void SaveGestureWritesTheDocumentAndKeepsTheOldFile()
     {
         canvas.Reset();
-        canvas.Add(Canvas.Element("Text", "Saved", 0, 0, 100, 30, "Text", "saved"));
+        canvas.Add(new DocumentElement { ClassName = "Note", Name = "Bare" });
+        canvas.Add(Canvas.Element("Text", "Text1", 0, 0, 100, 30, "Text", "saved"));
         Func<string[]> backups = () => Directory.GetFiles(canvas.Folder, "worldmemory.xml.*").Where(f => f != canvas.DocumentFile).ToArray();
         foreach (string backup in backups()) File.Delete(backup);
         File.WriteAllText(canvas.DocumentFile, "old");
@@ -128,9 +129,10 @@ public class CommandTests
 
         string kept = backups().Single();
         Assert.Equal("old", File.ReadAllText(kept));
-        var saved = new Document();
-        saved.Deserialize(canvas.DocumentFile);
-        Assert.Equal("saved", saved.ObjectList.Single()["Text"]);
+        var saved = new Document().Deserialize(canvas.DocumentFile);
+        Assert.Equal(new[] { "Bare", "Text1" }, saved.ObjectList.Select(e => e.Name));
+        Assert.Equal("saved", saved.ObjectList[1]["Text"]);
+        Assert.Equal("Text2", saved.IdentityName("Text"));
     }
 
     [Fact]

@@ -26,6 +26,7 @@ public class DropTests
         string folder = Directory.CreateDirectory(Path.Combine(canvas.Folder, "dropped folder")).FullName;
         string file = Path.Combine(canvas.Folder, "notes.txt");
         File.WriteAllText(file, "notes");
+        canvas.Move(50, 50);
 
         canvas.Drop(new DataObject(DataFormats.FileDrop, new[] { picture, folder, file }), 410, 320);
 

@@ -70,6 +70,7 @@ namespace BRADANIX.Core
             AddonFactory addonFactory;
             if (!addonFactoryMap.TryGetValue(addonName, out addonFactory) || addonFactory == null) return;
             Addon addon = addonFactory.Create(cyrozoContext);
+            if (addon == null) return;
             addonList.Add(addon);
             foreach (AddonElement addonElement in addon.Elements)
             {

@@ -45,7 +45,7 @@ namespace BRADANIX.Core
                     if (bitmap.Width > screenWidth || bitmap.Height > screenHeight)
                     {
                         var newBitmap = new Bitmap(screenWidth, screenHeight);
-                        var newBitmapGraphics = Graphics.FromImage(newBitmap);
+                        using (var newBitmapGraphics = Graphics.FromImage(newBitmap))
                         newBitmapGraphics.DrawImage(bitmap,
                             new Rectangle(0, 0, newBitmap.Width, newBitmap.Height),
                             new Rectangle(0, 0, bitmap.Width, bitmap.Height),

@@ -191,15 +191,15 @@ namespace BRADANIX.Core
         }
 
         /// <summary>
-        /// Binding an element loads every value from it; a missing key yields 0, so ViewScale may
-        /// become 0 and make the screen-to-document conversions divide by zero.
+        /// Binding an element loads every value from it; a missing key yields 0, but a missing
+        /// ViewScale yields 1.
         /// </summary>
         public DocumentElement Element
         {
             set
             {
                 _element = value; 
-                _viewScale = float.Parse(_element.GetProperty("ViewScale", "0"));
+                _viewScale = float.Parse(_element.GetProperty("ViewScale", "1"));
                 _viewX = float.Parse(_element.GetProperty("ViewX", "0"));
                 _viewY = float.Parse(_element.GetProperty("ViewY", "0"));
 
@@ -465,10 +465,10 @@ namespace BRADANIX.Core
         }
         public void SetCameraPosition(Camera2D nextPosture)
         {
+            ChangeCenter(nextPosture.ScreenX, nextPosture.ScreenY);
             camera2D.ViewScale = nextPosture.ViewScale;
             camera2D.ViewX = nextPosture.ViewX;
             camera2D.ViewY = nextPosture.ViewY;
-            ChangeCenter(nextPosture.ScreenX, nextPosture.ScreenY);
         }
 
         /// <summary>

@@ -124,10 +124,9 @@ namespace BRADANIX.Core
 
         public void Add(DocumentElement element)
         {
-            ObjectList.Add(element);
-            // Throws on a duplicate or null Name. The element has already been appended to the
-            // list by then, so the list and the map disagree.
+            // Throws on a duplicate or null Name, before the element is appended to the list.
             ObjectMap.Add(element.Name, element);
+            ObjectList.Add(element);
 
             // The index passed is the new count, one past the element's zero-based position.
             if(OnAfterAdd != null) OnAfterAdd(this, element, ObjectList.Count);
@@ -141,8 +140,7 @@ namespace BRADANIX.Core
 
             if(OnBeforeRemove != null) OnBeforeRemove(this, element, index);
             
-            ObjectList.Remove(element);
-            ObjectMap.Remove(element.Name);
+            if (ObjectList.Remove(element)) ObjectMap.Remove(element.Name);
         }
 
         /// <summary>
@@ -166,14 +164,13 @@ namespace BRADANIX.Core
             {
                 if (File.Exists(documentFileName))
                 {
-                    // Suffix such as ".20240131093005"; "hh" is the 12-hour clock, so morning and
-                    // evening saves can produce the same suffix.
+                    // Suffix such as ".20240131213005", on the 24-hour clock.
                     string stringDateCode = ".";
                     DateTime dateTime = DateTime.Now;
                     stringDateCode += dateTime.ToString("yyyy");
                     stringDateCode += dateTime.ToString("MM");
                     stringDateCode += dateTime.ToString("dd");
-                    stringDateCode += dateTime.ToString("hh");
+                    stringDateCode += dateTime.ToString("HH");
                     stringDateCode += dateTime.ToString("mm");
                     stringDateCode += dateTime.ToString("ss");
                     File.Move(documentFileName, documentFileName + stringDateCode);
@@ -202,15 +199,14 @@ namespace BRADANIX.Core
                     document = new Document();
                     document = (Document)xmlSerializer.Deserialize(fs);
 
-                    // Adds the loaded elements into this instance, not into the returned one,
-                    // whose name index stays empty.
+                    // Adds the loaded elements into this instance, which is returned.
                     foreach(var element in document.ObjectList)
                     {
                         Add(element);
                     }
                     IdentityCounter = document.IdentityCounter;
 
-                    return document;
+                    return this;
                 }
             }
             catch(Exception e)

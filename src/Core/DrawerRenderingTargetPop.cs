@@ -1,12 +1,11 @@
 namespace BRADANIX.Core {
 	public class DrawerRenderingTargetPop : Drawer {
 		/// <summary>
-		/// Peek after Pop needs the stack to still hold the base graphics underneath the pushed
-		/// one.
+		/// Releases the graphics that the matching push made and restores the one it saved.
 		/// </summary>
 		public override void Draw(DrawerContext drawerContext) {
-			drawerContext.RenderingTargetStack.Pop();
-			drawerContext.graphics = drawerContext.RenderingTargetStack.Peek();
+			drawerContext.graphics.Dispose();
+			drawerContext.graphics = drawerContext.RenderingTargetStack.Pop();
 		}
 	}
 }

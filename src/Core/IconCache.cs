@@ -29,6 +29,9 @@ namespace BRADANIX.Core
 				uint cbSizeFileInfo,
 				uint uFlags
 			);
+
+			[DllImport("user32.dll", EntryPoint = "DestroyIcon")]
+			public static extern bool DestroyIcon(IntPtr hIcon);
 		}
 
 		public struct SHFILEINFO
@@ -72,6 +75,7 @@ namespace BRADANIX.Core
 					//アイコンからビットマップ作成
 					Icon iconT = LoadIcon(bitmapFilename);
 					bitmap = iconT.ToBitmap();
+					Win32.DestroyIcon(iconT.Handle);
 
 					//マップ更新
 					bitmapMap[bitmapFilename] = bitmap;
@@ -93,8 +97,8 @@ namespace BRADANIX.Core
 		{
 			SHFILEINFO shinfo = new SHFILEINFO();
 			Win32.SHGetFileInfo(filename, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_LARGEICON);
-			// The icon wraps the shell handle; with no icon found hIcon is zero and FromHandle
-			// throws, which Load catches.
+			// The icon wraps the shell handle without owning it, so Load destroys the handle; with
+			// no icon found hIcon is zero and FromHandle throws, which Load catches.
 			return Icon.FromHandle(shinfo.hIcon);
 		}
 	}

@@ -92,10 +92,6 @@ namespace BRADANIX.Core
 			//描画処理を委譲
 			cyrozoContext.DrawerManager.Draw(drawerContext);
 		}
-		/// <summary>
-		/// The stored mouse position is later used by DragDrop as the drop point, because
-		/// DragEventArgs gives screen coordinates.
-		/// </summary>
 		private void NodeGraphControl_MouseMove(object sender, MouseEventArgs e)
 		{
 			cyrozoContext.documentContext.MousePosition.X = e.X;
@@ -194,14 +190,15 @@ namespace BRADANIX.Core
 		}
 
 		/// <summary>
-		/// The drop point is the last tracked mouse position converted to document coordinates, so
-		/// it relies on MouseMove having fired over the control.
+		/// The drop point is the event's screen position, taken into the control and converted to
+		/// document coordinates; no MouseMove fires while something is dragged over the control.
 		/// </summary>
 		private void NodeGraphControl_DragDrop(object sender, DragEventArgs e)
 		{
 			//ここにドロップされた
-			int x = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentX( cyrozoContext.documentContext.MousePosition.X );
-			int y = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentY( cyrozoContext.documentContext.MousePosition.Y );
+			var dropPoint = PointToClient( new Point( e.X, e.Y ) );
+			int x = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentX( dropPoint.X );
+			int y = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentY( dropPoint.Y );
 
 			if( e.Data.GetDataPresent(DataFormats.FileDrop) )
 			{
@@ -217,9 +214,14 @@ namespace BRADANIX.Core
 					if( targetElement.ClassName == "Shortcut"){
 						//フォルダならば
 						var applicationPath = targetElement["Shortcut"];
-						// A shortcut path that no longer exists throws here and aborts the whole
-						// drop.
-						var attr = File.GetAttributes(@"" + applicationPath);
+						// A shortcut path that no longer exists is logged and the drop ends.
+						System.IO.FileAttributes attr;
+						try {
+							attr = File.GetAttributes(@"" + applicationPath);
+						} catch(Exception exception) {
+							Log.Write(exception);
+							return;
+						}
 						if ((attr & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
 						{
 							//フォルダならファイル移動
@@ -281,6 +283,8 @@ namespace BRADANIX.Core
 							element.Name = cyrozoContext.documentContext.document.IdentityName("Picture");
 							element.ClassName = "Picture";
 											Bitmap pic = cyrozoContext.bitmapCache.Load(i);
+							// A picture that cannot be read is skipped; its error is logged.
+							if( null == pic ) { continue; }
 							element["x"] = x.ToString();
 							element["y"] = y.ToString();
 											element["w"] = pic.Width.ToString();
@@ -390,10 +394,9 @@ namespace BRADANIX.Core
 						
 						try {
 							//リソースに与えられたURLから取得する
-							var wc = new WebClient();
-				            var stream = wc.OpenRead(text);
-				            var bitmap = new Bitmap(stream);
-				            stream.Close();
+							using (var wc = new WebClient())
+				            using (var stream = wc.OpenRead(text))
+				            using (var bitmap = new Bitmap(stream))
 							bitmap.Save(saveFilename);
 						//続行できねー
 						}catch(Exception e_){
@@ -419,8 +422,10 @@ namespace BRADANIX.Core
 					{
 						// The font must match NodeText's 24 pt font so the stored size fits the
 						// drawn text.
-						var font = new Font("MS Pゴシック", 24); //雑にCreateGraphicsする
-						var size = this.CreateGraphics().MeasureString(text, font);
+						SizeF size;
+						using (var font = new Font("MS Pゴシック", 24)) //雑にCreateGraphicsする
+						using (var graphics = this.CreateGraphics())
+						size = graphics.MeasureString(text, font);
 
 						//#### テキスト一つ、作成してドロップ位置へ
 						var element = new DocumentElement();

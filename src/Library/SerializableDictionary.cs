@@ -20,12 +20,15 @@ namespace BRADANIX.Library {
 
 		/// <summary>
 		/// Expects the reader on the wrapping element: the first Read steps inside, the loop
-		/// consumes one KeyValue per pass until the closing tag, and the last Read steps past it. A
-		/// duplicate key in the stream throws from Add.
+		/// consumes one KeyValue per pass until the closing tag, and the last Read steps past it. An
+		/// empty wrapping element is only stepped past. A duplicate key in the stream throws from
+		/// Add.
 		/// </summary>
 		public void ReadXml(XmlReader reader) {
 			XmlSerializer s = new XmlSerializer(typeof (SerializableDictionary<Tkey,Tvalue>.KeyValue));
+			bool isEmpty = reader.IsEmptyElement;
 			reader.Read();
+			if( isEmpty ) { return; }
 			while( reader.NodeType != XmlNodeType.EndElement ) {
 				SerializableDictionary<Tkey,Tvalue>.KeyValue obj = s.Deserialize(reader) as SerializableDictionary<Tkey,Tvalue>.KeyValue;
 				if( obj != null ) { Add(obj.Key,obj.Value); }

@@ -17,7 +17,7 @@ namespace BRADANIX.Core.ApplicationMain
         Form hostForm;
 
         /// <summary>
-        /// Instance returns _Instance, which nothing in this class assigns.
+        /// Instance returns _Instance, which the constructor sets to this instance.
         /// </summary>
         public CyrozoMain Instance { get { return _Instance; } }       // インスタンス
 
@@ -31,6 +31,7 @@ namespace BRADANIX.Core.ApplicationMain
         /// </summary>
         public CyrozoMain(string[] initArgs)
         {
+            _Instance = this;
             ///--------------------------------------------------------
             /// 設定
             ///--------------------------------------------------------
@@ -45,7 +46,7 @@ namespace BRADANIX.Core.ApplicationMain
             String DocumentFilePath = (initArgs.Length >= 2) ? initArgs[1] : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+@"\cyrozo\"+ @"worldmemory.xml";
             // DocumentPath has no trailing separator, so the two paths below add one; for a
             // default file under AppData\cyrozo, ImagePath ends in "cyrozo\Images\".
-            String DocumentPath = Path.GetDirectoryName(DocumentFilePath);
+            String DocumentPath = Path.GetDirectoryName(Path.GetFullPath(DocumentFilePath));
 
             configuration.DocumentFile = DocumentFilePath; // ドキュメントファイル
             configuration.DocumentPath = DocumentPath + Path.DirectorySeparatorChar; // ドキュメントのパス
@@ -70,7 +71,7 @@ namespace BRADANIX.Core.ApplicationMain
             nodeGraphControl1.BackgroundImageLayout = ImageLayout.Zoom;
             nodeGraphControl1.Location = new System.Drawing.Point(0, 0);
             nodeGraphControl1.Name = "nodeGraphControl1";
-            nodeGraphControl1.Size = new System.Drawing.Size(hostForm.Width, hostForm.Height);
+            nodeGraphControl1.Size = hostForm.ClientSize;
             nodeGraphControl1.TabIndex = 0;
             hostForm.Controls.Add(nodeGraphControl1);
 
@@ -255,8 +256,8 @@ namespace BRADANIX.Core.ApplicationMain
             // bound here.
             KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.RButton, "View.Gesture"));
             // Keys.Next is Page Down and Keys.Prior is Page Up.
-            KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Next, "Camera2D.ZoomIn"));
-            KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Prior, "Camera2D.ZoomOut"));
+            KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Next, "Camera2D.ZoomOut"));
+            KeyBindManager.Instance.KeyBindList.Add(new KeyBind(Keys.None, Keys.Prior, "Camera2D.ZoomIn"));
 
             // A gesture with no strokes, an empty stroke string (a right click), shows the desktop's
             // own context menu.

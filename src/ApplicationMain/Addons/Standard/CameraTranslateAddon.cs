@@ -138,7 +138,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         {
             Graphics g = drawerContext.graphics;
 
-            // New Font and brushes are created on every draw and are not disposed here.
+            // New Font and brushes are created on every draw and disposed at its end.
             Font font = new Font("IMPACT", 20);
             Brush brushOfCurrent = new SolidBrush(Color.FromArgb(255, 255, 255, 255));
             Brush brush = new SolidBrush(Color.FromArgb(64, 64, 64, 64));
@@ -158,10 +158,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 string baloon = cm.Element.Name;
                 if (cm == CameraManager.Instance.TargetCamera2D)
                 {
-                    // The highlight bar is drawn at y=0, not at the row of the current item.
-                    g.FillRectangle(brushOfKey, weight / 2, 0, drawerContext.Width - weight / 2, weight);
-                    g.FillEllipse(brushOfKey, 0, 0, weight, weight);
-                    g.FillEllipse(brushOfKey, drawerContext.Width - weight, 0, drawerContext.Width + weight, weight);
+                    // The highlight bar with round ends lies behind the row of the current item.
+                    g.FillRectangle(brushOfKey, weight / 2, y + height * indx, drawerContext.Width - weight / 2, weight);
+                    g.FillEllipse(brushOfKey, 0, y + height * indx, weight, weight);
+                    g.FillEllipse(brushOfKey, drawerContext.Width - weight, y + height * indx, weight, weight);
                     g.DrawString(baloon, font, brushOfCurrent, width, y + height * indx);
                 }
                 else
@@ -170,6 +170,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 }
                 indx++;
             }
+
+            font.Dispose();
+            brushOfCurrent.Dispose();
+            brush.Dispose();
+            brushOfKey.Dispose();
         }
     }
 

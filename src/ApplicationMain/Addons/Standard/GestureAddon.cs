@@ -36,8 +36,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             int accentX = 0;
             int accentY = 0;
             int last = 0;
-            // Starts at 2, so the step from the first point to the second is never counted.
-            for (int index = 2; index < bufferIndex; index++)
+            // Starts at 1, so the step from the first point to the second is counted too.
+            for (int index = 1; index < bufferIndex; index++)
             {
                 accentX += buffer[index].X - buffer[index - 1].X;
                 accentY += buffer[index].Y - buffer[index - 1].Y;

@@ -63,7 +63,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             try
             {
                 // Class names not listed create no node, and any exception while setting up a node
-                // is swallowed so the add still completes.
+                // is logged so the add still completes.
                 switch (element.ClassName)
                 {
                     case "Camera2D":
@@ -100,7 +100,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             }
             catch (Exception e)
             {
-                
+                Log.Write(e);
             }
         }
 

@@ -95,9 +95,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			//拡張子を除く
 			if(extend != ".ico")
 			{
-				// Label starts 32 px past the icon, matching the 32 px title bar start in
-				// DrawFrame.
-				g.DrawString(fileName, font, Brushes.White, new RectangleF(x + iconWidth + 32, y, fileNameSize.Width-32, fileNameSize.Height));
+				// Label starts at the 32 px title bar start in DrawFrame, past the icon.
+				g.DrawString(fileName, font, Brushes.White, new RectangleF(x + 32, y, fileNameSize.Width, fileNameSize.Height));
 			}
 
 			//ファイル一覧表示
@@ -134,6 +133,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			//下限
 			g.FillRectangle(brushTitle,rect.Left, rect.Top + 32 + filelist.Length * 24, rect.Width, 8); //ボーダー一緒だeroh
+
+			brushA.Dispose();
+			brushTitle.Dispose();
+			brushB.Dispose();
 		}
 
 		//フォルダ監視
@@ -149,6 +152,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			// An empty filter watches all files.
 			watcher.Filter = "";
+
+			// Events are raised on the control's UI thread, where Draw reads the file list.
+			watcher.SynchronizingObject = hostCyrozoContext.DrawerManager.control;
 
 			watcher.Changed += new System.IO.FileSystemEventHandler(watcher_Changed);
 			watcher.Created += new System.IO.FileSystemEventHandler(watcher_Changed);
@@ -167,8 +173,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 		}
 
 		/// <summary>
-		/// Watcher events arrive on a thread-pool thread, so the file list is replaced from outside
-		/// the UI thread.
+		/// Watcher events arrive on the UI thread through the watcher's SynchronizingObject.
 		/// </summary>
 		private void watcher_Changed(object source, FileSystemEventArgs e)
 		{
@@ -191,7 +196,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			try{
 				//スタートが32pxだから32は除いた
-				var executeIndex = ((y_ - 32 - y) / 24);
+				var executeIndex = (int)Math.Floor((y_ - 32 - y) / 24.0);
 
 				// A click above the rows or past the last one gives an index out of range, which
 				// is only logged.

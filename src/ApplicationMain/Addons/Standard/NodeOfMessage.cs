@@ -21,10 +21,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard {
 				return;
 			}
 
-			// A new font is created on every frame.
+			// A new font is created on every frame and disposed after it.
 			Font font = new Font("system",16);
 			SizeF size = drawerContext.graphics.MeasureString(hostcontrol.Message,font);
 			drawerContext.graphics.DrawString(hostcontrol.Message,font,Brushes.Gray,(drawerContext.Width-size.Width)/2,0);
+			font.Dispose();
 		}
 	}
 }

@@ -51,6 +51,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 // them.
                 h += (size.Height + 4);
             }
+            font.Dispose();
 
         }
     }

@@ -93,7 +93,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard {
 			if(documentElement != null) {
 				if(documentElement.ClassName=="Shortcut") {
 					string path = documentElement.PropertyList["Shortcut"];
-					Process.Start(path);
+					try {
+						Process.Start(path);
+					} catch(Exception exception) {
+						Log.Write(exception);
+					}
 					_movemode_enable = false;
 				} else if(documentElement.ClassName=="FolderViewer") {
 					try {

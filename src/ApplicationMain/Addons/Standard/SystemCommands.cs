@@ -37,7 +37,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			// パラメータ
 
-			string strURL = "http://upload.example/cgi/cyrozo_uploader.php?filename=" + Path.GetFileName(filename);
+			string strURL = "http://upload.example/cgi/cyrozo_uploader.php?filename=" + Uri.EscapeDataString(Path.GetFileName(filename));
 
 			// 境界線文字 (ファイルデータの境界)
 
@@ -48,7 +48,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
 
 			// Any failure, including a missing file or an HTTP error status thrown by GetResponse,
-			// is only logged, so the method returns true whether or not the upload happened.
+			// is logged and returns false; the streams and the response are closed either way.
+			FileStream fileStream = null;
+			System.IO.Stream stream = null;
+			System.Net.HttpWebResponse response = null;
 			try
 			{
 
@@ -88,7 +91,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// ファイル
 
-				FileStream fileStream = new FileStream(sendFilename, FileMode.Open, FileAccess.Read);
+				fileStream = new FileStream(sendFilename, FileMode.Open, FileAccess.Read);
 
 				// コンテンツ長を指定
 
@@ -96,7 +99,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// データを出力
 
-				System.IO.Stream stream = req.GetRequestStream();
+				stream = req.GetRequestStream();
 
 				// Header, file body and trailer must be written in this order and total exactly
 				// ContentLength, or the request fails.
@@ -126,8 +129,6 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				}
 
-				// On an exception before this point the file stream and request stream are not
-				// closed.
 				fileStream.Close();
 
 				stream.Write(ftBytes2, 0, ftBytes2.Length);
@@ -136,7 +137,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// 送信
 
-				System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)req.GetResponse();
+				response = (System.Net.HttpWebResponse)req.GetResponse();
 
 				// 受信
 
@@ -152,9 +153,15 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			catch (Exception e)
 			{
 				Log.Write(e);
+				return false;
+			}
+			finally
+			{
+				if (fileStream != null) fileStream.Close();
+				if (stream != null) stream.Close();
+				if (response != null) response.Close();
 			}
 
-			// The result is always true; callers cannot tell success from failure.
 			return true;
 
 		}
@@ -177,10 +184,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 // ImagePath is concatenated directly, so it must end with a path separator;
                 // IdentityName supplies a document-unique base name.
                 string filepath = imagepath + cyrozoContext.documentContext.document.IdentityName("clipboard") + ".png";
-                Bitmap bitmap;
                 try
                 {
-                    bitmap = new Bitmap(image);
+                    using (Bitmap bitmap = new Bitmap(image))
                     bitmap.Save(filepath, System.Drawing.Imaging.ImageFormat.Png);
                 }
                 catch (Exception e)
@@ -188,6 +194,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                     Log.Write(e);
                     // If the PNG cannot be written no element is added.
                     return;
+                }
+                finally
+                {
+                    image.Dispose();
                 }
                 
                 // The element size comes from the bitmap reloaded through the cache, not from the
@@ -302,8 +312,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 string text = (string)Clipboard.GetData(DataFormats.UnicodeText);
                 if (text != null)
                 {
-                    System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24);
-                    SizeF size = cyrozoContext.screenContext.activeControl.CreateGraphics().MeasureString(text, font);
+                    SizeF size;
+                    using (System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24))
+                    using (Graphics graphics = cyrozoContext.screenContext.activeControl.CreateGraphics())
+                    size = graphics.MeasureString(text, font);
                     int x = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentX(cyrozoContext.documentContext.MousePosition.X);
                     int y = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentY(cyrozoContext.documentContext.MousePosition.Y);
                     DocumentElement el = new DocumentElement();
@@ -365,8 +377,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             int x = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentX(cyrozoContext.documentContext.MousePosition.X);
             int y = cyrozoContext.CurrentCamera2D.ConvertScreenToDocumentY(cyrozoContext.documentContext.MousePosition.Y);
             
-            System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24);
-            SizeF size = cyrozoContext.screenContext.activeControl.CreateGraphics().MeasureString(text, font);
+            SizeF size;
+            using (System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24))
+            using (Graphics graphics = cyrozoContext.screenContext.activeControl.CreateGraphics())
+            size = graphics.MeasureString(text, font);
             DocumentElement el = new DocumentElement();
             el.Name = cyrozoContext.documentContext.document.IdentityName("Text");
             el.ClassName = "Text";
@@ -418,8 +432,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 
             // Width and height are remeasured so the element box follows the new text.
-            System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24);
-            SizeF size = cyrozoContext.screenContext.activeControl.CreateGraphics().MeasureString(text, font);
+            SizeF size;
+            using (System.Drawing.Font font = new System.Drawing.Font("MS Pゴシック", 24))
+            using (Graphics graphics = cyrozoContext.screenContext.activeControl.CreateGraphics())
+            size = graphics.MeasureString(text, font);
             selection.PropertyList["w"] = ((int)size.Width).ToString();
             selection.PropertyList["h"] = ((int)size.Height).ToString();
             selection.PropertyList["Text"] = text;
@@ -712,9 +728,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         {
             if (cyrozoContext.CurrentCamera2D != null)
             {
-                // A smaller ViewScale here is zoom in, so the pitch is subtracted; the result is
-                // clamped to ScaleMin..ScaleMax.
-                float value = cyrozoContext.CurrentCamera2D.ViewScale - cyrozoContext.CurrentConfiguration.ScalePitch();
+                // A larger ViewScale is zoom in, so the pitch is added; the result is clamped to
+                // ScaleMin..ScaleMax.
+                float value = cyrozoContext.CurrentCamera2D.ViewScale + cyrozoContext.CurrentConfiguration.ScalePitch();
                 if (value < cyrozoContext.CurrentConfiguration.ScaleMin())
                 {
                     value = cyrozoContext.CurrentConfiguration.ScaleMin();
@@ -738,8 +754,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         {
             if (cyrozoContext.CurrentCamera2D != null)
             {
-                // Zoom out adds the pitch to ViewScale, with the same clamping.
-                float value = cyrozoContext.CurrentCamera2D.ViewScale + cyrozoContext.CurrentConfiguration.ScalePitch();
+                // Zoom out subtracts the pitch from ViewScale, with the same clamping.
+                float value = cyrozoContext.CurrentCamera2D.ViewScale - cyrozoContext.CurrentConfiguration.ScalePitch();
                 if (value < cyrozoContext.CurrentConfiguration.ScaleMin())
                 {
                     value = cyrozoContext.CurrentConfiguration.ScaleMin();
@@ -780,8 +796,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 string[] dirs = Directory.GetDirectories("c:\\new");
                 foreach (string dir in dirs)
                 {
-                    // A folder item's Name is its full path; the click handler reads it back
-                    // through sender.ToString().
+                    // A folder item's Name is its full path, which the click handler reads back.
                     ToolStripMenuItem tsi = new ToolStripMenuItem(Path.GetFileName(dir), null, new EventHandler(menu1_Click), dir);
                     tmpCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Add(tsi);
                 }
@@ -807,9 +822,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
         private void menu1_Click(object sender, EventArgs e)
         {
-            // ToolStripItem.ToString returns the item Text, not the Name set when the item was
-            // created.
-            string dir = sender.ToString();
+            // A folder item keeps its full path in Name, a file item in Text.
+            ToolStripItem item = (ToolStripItem)sender;
+            string dir = item.Name != "" ? item.Name : item.Text;
 
 
             foreach (BRADANIX.Core.DocumentElement element in tmpCyrozoContext.documentContext.document.ObjectList)
@@ -820,9 +835,10 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                     try
                     {
                         string to = element.PropertyList["Shortcut"];
-                        // Copies into the folder of every selected FolderViewer; File.Copy fails
-                        // if the file already exists, and the error is logged per folder.
-                        File.Copy(dir, to + "\\" + Path.GetFileName(dir));
+                        // Copies the file or folder into the folder of every selected FolderViewer;
+                        // copying a file that already exists fails, and the error is logged per folder.
+                        if (Directory.Exists(dir)) CopyFolder(dir, to + "\\" + Path.GetFileName(dir));
+                        else File.Copy(dir, to + "\\" + Path.GetFileName(dir));
                     }
                     catch (Exception e2)
                     {
@@ -830,6 +846,12 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                     }
                 }
             }
+        }
+        private static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(from)) CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
         private void menu2_Click(object sender, EventArgs e)
         {
