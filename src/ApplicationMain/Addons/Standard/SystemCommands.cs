@@ -834,11 +834,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 {
                     try
                     {
-                        string to = element.PropertyList["Shortcut"];
+                        string to = element.PropertyList["Shortcut"] + "\\" + Path.GetFileName(dir);
                         // Copies the file or folder into the folder of every selected FolderViewer;
                         // copying a file that already exists fails, and the error is logged per folder.
-                        if (Directory.Exists(dir)) CopyFolder(dir, to + "\\" + Path.GetFileName(dir));
-                        else File.Copy(dir, to + "\\" + Path.GetFileName(dir));
+                        if (Directory.Exists(dir)) CopyFolder(dir, to);
+                        else File.Copy(dir, to);
                     }
                     catch (Exception e2)
                     {
