@@ -173,7 +173,7 @@ public class CommandTests
         canvas.Reset();
         canvas.Add(Canvas.Element("Text", "A", 0, 0, 100, 30, "Text", "A", "select", "1"));
         canvas.Gesture("212");
-        var menu = canvas.Control.CuntextMenuStripA;
+        var menu = canvas.Control.PopupMenuStrip;
         Assert.True(canvas.Ui(() => menu.Visible));
         var items = canvas.Ui(() => canvas.Control.CommandMenu.DropDownItems.Cast<ToolStripItem>().ToDictionary(i => i.Text));
         Assert.Equal(canvas.Ui(() => CommandManager.Instance.CommandMap.Keys.OrderBy(k => k).ToArray()), items.Keys.OrderBy(k => k));

@@ -25,7 +25,7 @@ namespace BRADANIX.Core
 		internal int MouseX { get; set; }
 		internal int MouseY { get; set; }
 
-		public System.Windows.Forms.ContextMenuStrip CuntextMenuStripA {
+		public System.Windows.Forms.ContextMenuStrip PopupMenuStrip {
 			get { return contextMenuStrip; }
 		}
 
@@ -62,12 +62,12 @@ namespace BRADANIX.Core
 
 					//ビットマップキャッシュ経由でロード
 					var bitmapCache = new BitmapCache();
-					var bitmapT = bitmapCache.Load(file);
+					var backgroundBitmap = bitmapCache.Load(file);
 
 					//ロード出来たなら
 					//ファイル名ではなくビットマップから設定する
-					if (null != bitmapT) {
-						this.BackgroundImage = (Bitmap)bitmapT;
+					if (null != backgroundBitmap) {
+						this.BackgroundImage = backgroundBitmap;
 						this.BackgroundImageLayout = ImageLayout.Stretch;
 					}
             
@@ -102,8 +102,8 @@ namespace BRADANIX.Core
 		private void NodeGraphControl_MouseClick(object sender, MouseEventArgs e)
 		{
 			//クリックイベント
-			var keyS = GetKeycode(e);
-			cyrozoContext.controlEventObserver._onClick.Invoke(cyrozoContext, keyS);
+			var keycode = GetKeycode(e);
+			cyrozoContext.controlEventObserver._onClick.Invoke(cyrozoContext, keycode);
 		}
 
 		private void NodeGraphControl_DoubleClick(object sender, EventArgs e)
@@ -119,19 +119,19 @@ namespace BRADANIX.Core
 		private void NodeGraphControl_MouseDown(object sender, MouseEventArgs e)
 		{
 			//キー
-            var keyS = GetKeycode(e);
+            var keycode = GetKeycode(e);
 
 			//キーアサインの実行
-			ExecuteKeyBindCommand(keyS);
+			ExecuteKeyBindCommand(keycode);
 			
-            cyrozoContext.controlEventObserver._onKeyDown.Invoke(cyrozoContext, keyS);
+            cyrozoContext.controlEventObserver._onKeyDown.Invoke(cyrozoContext, keycode);
 		}
 
 		private void NodeGraphControl_MouseUp(object sender, MouseEventArgs e)
 		{
 			//キー
-            var keyS = GetKeycode(e);
-            cyrozoContext.controlEventObserver._onKeyUp.Invoke(cyrozoContext, keyS);
+            var keycode = GetKeycode(e);
+            cyrozoContext.controlEventObserver._onKeyUp.Invoke(cyrozoContext, keycode);
 		}
 
 		private void NodeGraphControl_MouseEnter(object sender, EventArgs e)
@@ -157,19 +157,19 @@ namespace BRADANIX.Core
         /// </summary>
         private Keys GetKeycode(MouseEventArgs e)
         {
-			var keyS = Keys.None;
-            if ((e.Button & MouseButtons.XButton1) == MouseButtons.XButton1) { keyS = Keys.XButton1; }
-            else if((e.Button & MouseButtons.XButton2) == MouseButtons.XButton2){keyS = Keys.XButton2;}
-            else if((e.Button & MouseButtons.Left) == MouseButtons.Left){keyS = Keys.LButton;}
-            else if((e.Button & MouseButtons.Right) == MouseButtons.Right){keyS = Keys.RButton;}
-            else if((e.Button & MouseButtons.Middle) == MouseButtons.Middle){keyS = Keys.MButton;}
-			return keyS;
+			var keycode = Keys.None;
+            if ((e.Button & MouseButtons.XButton1) == MouseButtons.XButton1) { keycode = Keys.XButton1; }
+            else if((e.Button & MouseButtons.XButton2) == MouseButtons.XButton2){keycode = Keys.XButton2;}
+            else if((e.Button & MouseButtons.Left) == MouseButtons.Left){keycode = Keys.LButton;}
+            else if((e.Button & MouseButtons.Right) == MouseButtons.Right){keycode = Keys.RButton;}
+            else if((e.Button & MouseButtons.Middle) == MouseButtons.Middle){keycode = Keys.MButton;}
+			return keycode;
         }
 
 		/// <summary>
 		/// 再描画用タイマー
 		/// </summary>
-		private void timer1_Tick(object sender, EventArgs e)
+		private void screenRefreshTimer_Tick(object sender, EventArgs e)
 		{
 			//カメラアニメーションの更新
 			cyrozoContext.cameraController.UpdateCamera( 0.1F );
@@ -517,7 +517,7 @@ namespace BRADANIX.Core
 			// screenRefreshTimer
 			// 
 			this.screenRefreshTimer.Interval = 16;
-			this.screenRefreshTimer.Tick += new System.EventHandler(this.timer1_Tick);
+			this.screenRefreshTimer.Tick += new System.EventHandler(this.screenRefreshTimer_Tick);
 			// 
 			// contextMenuStrip
 			// 

@@ -789,7 +789,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         public void Command_ShowPopup(BRADANIX.Core.CyrozoContext cyrozoContext)
         {
             tmpCyrozoContext = cyrozoContext;
-            ContextMenuStrip cms = tmpCyrozoContext.DrawerManager.control.CuntextMenuStripA;
+            ContextMenuStrip cms = tmpCyrozoContext.DrawerManager.control.PopupMenuStrip;
             tmpCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Clear();
             if (Directory.Exists("c:\\new"))
             {
@@ -816,7 +816,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 ToolStripMenuItem tsi = new ToolStripMenuItem(pair.Value.Name, null, new EventHandler(menu2_Click), pair.Value.Description);
                 tmpCyrozoContext.DrawerManager.control.CommandMenu.DropDownItems.Add(tsi);
             }
-            tmpCyrozoContext.DrawerManager.control.CuntextMenuStripA.Show(cyrozoContext.documentContext.MousePosition.X, cyrozoContext.documentContext.MousePosition.Y);
+            tmpCyrozoContext.DrawerManager.control.PopupMenuStrip.Show(cyrozoContext.documentContext.MousePosition.X, cyrozoContext.documentContext.MousePosition.Y);
 
         }
 
