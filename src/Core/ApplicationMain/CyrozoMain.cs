@@ -213,8 +213,8 @@ namespace BRADANIX.Core.ApplicationMain
             CommandManager.Instance.Add(new Command("Clipboard.PasteImage", "Clipboard", "クリップボードの画像を貼り付けます。", new Command.CommandImplements(systemCommands.Command_Clipboard_PasteImage)));
             CommandManager.Instance.Add(new Command("Clipboard.Copy", "Clipboard", "選択中のテキストをクリップボードへコピーします。", new Command.CommandImplements(systemCommands.Command_Clipboard_Copy)));
             CommandManager.Instance.Add(new Command("Clipboard.Paste", "Clipboard", "クリップボードのテキストを貼り付けます。", new Command.CommandImplements(systemCommands.Command_Clipboard_Paste)));
-            CommandManager.Instance.Add(new Command("Selected.Rename", "Selected", "選択中のショートカットをリネームします。", new Command.CommandImplements(systemCommands.Command_Slected_Rename)));
-            CommandManager.Instance.Add(new Command("Selected.Remove", "Selected", "選択中のオブジェクトを削除します。", new Command.CommandImplements(systemCommands.Command_Slected_Remove)));
+            CommandManager.Instance.Add(new Command("Selected.Rename", "Selected", "選択中のショートカットをリネームします。", new Command.CommandImplements(systemCommands.Command_Selected_Rename)));
+            CommandManager.Instance.Add(new Command("Selected.Remove", "Selected", "選択中のオブジェクトを削除します。", new Command.CommandImplements(systemCommands.Command_Selected_Remove)));
             CommandManager.Instance.Add(new Command("Selected.Left", "Selected", "選択中のオブジェクトを左寄せします。", new Command.CommandImplements(systemCommands.Command_Selected_Left)));
             CommandManager.Instance.Add(new Command("Selected.Right", "Selected", "選択中のオブジェクトを右寄せします。", new Command.CommandImplements(systemCommands.Command_Selected_Right)));
             CommandManager.Instance.Add(new Command("Selected.Top", "Selected", "選択中のオブジェクトを上寄せします。", new Command.CommandImplements(systemCommands.Command_Selected_Top)));

@@ -37,11 +37,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			// パラメータ
 
-			string strURL = "http://upload.example/cgi/cyrozo_uploader.php?filename=" + Uri.EscapeDataString(Path.GetFileName(filename));
+			string strURL = "http://upload.example/cgi/cyrozo_uploader.php?filename=" + Uri.EscapeDataString(filename);
 
 			// 境界線文字 (ファイルデータの境界)
 
-			string FB = System.Environment.TickCount.ToString();
+			string boundary = System.Environment.TickCount.ToString();
 
 			// The same UTF-8 encoding builds the multipart header bytes and decodes the server
 			// response.
@@ -63,31 +63,31 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// The boundary is the tick count as text, so the file bytes must not contain "--"
 				// followed by that number or the server will split the part early.
-				req.ContentType = "multipart/form-data; boundary=" + FB;
+				req.ContentType = "multipart/form-data; boundary=" + boundary;
 
 				// 各種データを生成
 
-				string ftData = "";
+				string partText = "";
 
 				// Part header: opening boundary, disposition with the field name "file", content
 				// type, and a blank line before the raw bytes.
-				ftData = "--" + FB + "\r\n";
+				partText = "--" + boundary + "\r\n";
 
-				ftData += "Content-Disposition: form-data; name=\"file\"; filename=\"" + filename + "\"\r\n";
+				partText += "Content-Disposition: form-data; name=\"file\"; filename=\"" + filename + "\"\r\n";
 
-				ftData += "Content-Type: application/octet-stream\r\n";
+				partText += "Content-Type: application/octet-stream\r\n";
 
-				ftData += "Content-Transfer-Encoding: binary\r\n";
+				partText += "Content-Transfer-Encoding: binary\r\n";
 
-				ftData += "\r\n";
+				partText += "\r\n";
 
-				byte[] ftBytes = enc.GetBytes(ftData);
+				byte[] headerBytes = enc.GetBytes(partText);
 
 				// Closing bytes are CRLF plus the boundary; ContentLength below is the sum of both
 				// headers and the file length, so any change here must keep that sum exact.
-				ftData = "\r\n--" + FB + "\r\n";
+				partText = "\r\n--" + boundary + "\r\n";
 
-				byte[] ftBytes2 = enc.GetBytes(ftData);
+				byte[] trailerBytes = enc.GetBytes(partText);
 
 				// ファイル
 
@@ -95,7 +95,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// コンテンツ長を指定
 
-				req.ContentLength = ftBytes.Length + ftBytes2.Length + fileStream.Length;
+				req.ContentLength = headerBytes.Length + trailerBytes.Length + fileStream.Length;
 
 				// データを出力
 
@@ -103,7 +103,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				// Header, file body and trailer must be written in this order and total exactly
 				// ContentLength, or the request fails.
-				stream.Write(ftBytes, 0, ftBytes.Length);
+				stream.Write(headerBytes, 0, headerBytes.Length);
 
 				byte[] buf = new byte[4096];
 
@@ -131,7 +131,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 				fileStream.Close();
 
-				stream.Write(ftBytes2, 0, ftBytes2.Length);
+				stream.Write(trailerBytes, 0, trailerBytes.Length);
 
 				stream.Close();
 
@@ -221,7 +221,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         /// Selected elements are collected first and removed afterwards because removing while
         /// enumerating ObjectList would invalidate the enumeration.
         /// </summary>
-        public void Command_Slected_Remove(BRADANIX.Core.CyrozoContext cyrozoContext)
+        public void Command_Selected_Remove(BRADANIX.Core.CyrozoContext cyrozoContext)
         {
             List<BRADANIX.Core.DocumentElement> removelist = new List<BRADANIX.Core.DocumentElement>();
             
@@ -243,7 +243,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         /// Renames the file or folder behind exactly one selected Shortcut; with zero or several
         /// selected Shortcuts nothing happens.
         /// </summary>
-        public void Command_Slected_Rename(BRADANIX.Core.CyrozoContext cyrozoContext)
+        public void Command_Selected_Rename(BRADANIX.Core.CyrozoContext cyrozoContext)
         {
             BRADANIX.Core.DocumentElement selection = null;
             foreach (BRADANIX.Core.DocumentElement element in cyrozoContext.documentContext.document.ObjectList)
@@ -781,53 +781,52 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         /// Holds the context between showing the popup and the later menu click handlers, which
         /// receive no context of their own.
         /// </summary>
-        BRADANIX.Core.CyrozoContext tmpCyrozoContext;
+        BRADANIX.Core.CyrozoContext popupCyrozoContext;
         /// <summary>
         /// Rebuilds the "new" submenu from the folders and files under c:\new and the command
         /// submenu from the registered commands, then shows the menu at the mouse.
         /// </summary>
         public void Command_ShowPopup(BRADANIX.Core.CyrozoContext cyrozoContext)
         {
-            tmpCyrozoContext = cyrozoContext;
-            ContextMenuStrip cms = tmpCyrozoContext.DrawerManager.control.PopupMenuStrip;
-            tmpCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Clear();
+            popupCyrozoContext = cyrozoContext;
+            popupCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Clear();
             if (Directory.Exists("c:\\new"))
             {
                 string[] dirs = Directory.GetDirectories("c:\\new");
                 foreach (string dir in dirs)
                 {
                     // A folder item's Name is its full path, which the click handler reads back.
-                    ToolStripMenuItem tsi = new ToolStripMenuItem(Path.GetFileName(dir), null, new EventHandler(menu1_Click), dir);
-                    tmpCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Add(tsi);
+                    ToolStripMenuItem tsi = new ToolStripMenuItem(Path.GetFileName(dir), null, new EventHandler(newMenuItem_Click), dir);
+                    popupCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Add(tsi);
                 }
 
                 string[] files = Directory.GetFiles("c:\\new");
                 foreach (string file in files)
                 {
-                    ToolStripMenuItem tsi = new ToolStripMenuItem(file, null, new EventHandler(menu1_Click), "");
-                    tmpCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Add(tsi);
+                    ToolStripMenuItem tsi = new ToolStripMenuItem(file, null, new EventHandler(newMenuItem_Click), "");
+                    popupCyrozoContext.DrawerManager.control.NewMenu.DropDownItems.Add(tsi);
                 }
             }
-            tmpCyrozoContext.DrawerManager.control.CommandMenu.DropDownItems.Clear();
+            popupCyrozoContext.DrawerManager.control.CommandMenu.DropDownItems.Clear();
             foreach (KeyValuePair<string, BRADANIX.Core.Command> pair in BRADANIX.Core.CommandManager.Instance.CommandMap)
             {
-                // The item Name holds the command Description, which menu2_Click uses as the
-                // CommandMap key.
-                ToolStripMenuItem tsi = new ToolStripMenuItem(pair.Value.Name, null, new EventHandler(menu2_Click), pair.Value.Description);
-                tmpCyrozoContext.DrawerManager.control.CommandMenu.DropDownItems.Add(tsi);
+                // The item Name holds the command Description; commandMenuItem_Click looks the
+                // command up by the item text, its Name.
+                ToolStripMenuItem tsi = new ToolStripMenuItem(pair.Value.Name, null, new EventHandler(commandMenuItem_Click), pair.Value.Description);
+                popupCyrozoContext.DrawerManager.control.CommandMenu.DropDownItems.Add(tsi);
             }
-            tmpCyrozoContext.DrawerManager.control.PopupMenuStrip.Show(cyrozoContext.documentContext.MousePosition.X, cyrozoContext.documentContext.MousePosition.Y);
+            popupCyrozoContext.DrawerManager.control.PopupMenuStrip.Show(cyrozoContext.documentContext.MousePosition.X, cyrozoContext.documentContext.MousePosition.Y);
 
         }
 
-        private void menu1_Click(object sender, EventArgs e)
+        private void newMenuItem_Click(object sender, EventArgs e)
         {
             // A folder item keeps its full path in Name, a file item in Text.
             ToolStripItem item = (ToolStripItem)sender;
             string dir = item.Name != "" ? item.Name : item.Text;
 
 
-            foreach (BRADANIX.Core.DocumentElement element in tmpCyrozoContext.documentContext.document.ObjectList)
+            foreach (BRADANIX.Core.DocumentElement element in popupCyrozoContext.documentContext.document.ObjectList)
             {
                 int s = int.Parse(element.GetProperty("select", "0"));
                 if (s > 0 && element.ClassName == "FolderViewer")
@@ -853,7 +852,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
             foreach (string folder in Directory.GetDirectories(from)) CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
-        private void menu2_Click(object sender, EventArgs e)
+        private void commandMenuItem_Click(object sender, EventArgs e)
         {
             string name = sender.ToString();
 
@@ -864,9 +863,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 MessageWidgetFactory.Instance.Message = CommandManager.Instance.CommandMap[name].Name;
 
                 Log.Write(CommandManager.Instance.CommandMap[name].Name);
-                CommandManager.Instance.CommandMap[name].Execute(tmpCyrozoContext);
+                CommandManager.Instance.CommandMap[name].Execute(popupCyrozoContext);
                 // The screen is refreshed after the command so its changes are drawn at once.
-                tmpCyrozoContext.screenContext.Refresh();
+                popupCyrozoContext.screenContext.Refresh();
             }
         }
         
