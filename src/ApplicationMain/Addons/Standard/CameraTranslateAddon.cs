@@ -29,13 +29,13 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         {
             _translateEnable = false;
 
-            ControlEventHandler._onMouseMove += ToolOfBoxSelectMouseMove;
-            // Despite the names, the "MouseDown" and "MouseUp" handlers are wired to key events,
-            // so panning is keyboard-triggered.
-            ControlEventHandler._onKeyDown += ToolOfBoxSelect_MouseDown;
-            ControlEventHandler._onKeyUp += ToolOfBoxSelect_MouseUp;
+            ControlEventHandler._onMouseMove += OnMouseMove;
+            // The press and release handlers take the key events, which carry the mouse buttons
+            // as Keys values too, so the middle button bound to "View.Scroll" pans.
+            ControlEventHandler._onKeyDown += OnMouseDown;
+            ControlEventHandler._onKeyUp += OnMouseUp;
         }
-        void ToolOfBoxSelectMouseMove(
+        void OnMouseMove(
             CyrozoContext cyrozoContext)
         {
             if (!_translateEnable)
@@ -70,7 +70,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 }
             }
         }
-        void ToolOfBoxSelect_MouseDown(
+        void OnMouseDown(
             CyrozoContext cyrozoContext,
             Keys keycode)
         {
@@ -95,7 +95,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             }
         }
 
-        void ToolOfBoxSelect_MouseUp(
+        void OnMouseUp(
             CyrozoContext cyrozoContext,
             Keys keycode)
         {

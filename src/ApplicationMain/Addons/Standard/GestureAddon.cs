@@ -64,12 +64,12 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
         public GestureAddonContext(CyrozoContext cyrozoContext)
         {
-            ControlEventHandler._onMouseMove += new CyrozoControlEventHandler.ControlHandler(ToolOfBoxSelect_MouseMove);
-            ControlEventHandler._onKeyDown += new CyrozoControlEventHandler.ControlKeyHandler(ToolOfBoxSelect_MouseDown);
-            ControlEventHandler._onKeyUp += new CyrozoControlEventHandler.ControlKeyHandler(ToolOfBoxSelect_MouseUp);
+            ControlEventHandler._onMouseMove += new CyrozoControlEventHandler.ControlHandler(OnMouseMove);
+            ControlEventHandler._onKeyDown += new CyrozoControlEventHandler.ControlKeyHandler(OnMouseDown);
+            ControlEventHandler._onKeyUp += new CyrozoControlEventHandler.ControlKeyHandler(OnMouseUp);
         }
 
-        void ToolOfBoxSelect_MouseMove(CyrozoContext cyrozoContext)
+        void OnMouseMove(CyrozoContext cyrozoContext)
         {
             // A non-zero index means the gesture key is down; points are collected only then.
             if (bufferIndex > 0)
@@ -79,7 +79,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             }
         }
 
-        private void ToolOfBoxSelect_MouseDown(CyrozoContext cyrozoContext, Keys keycode)
+        private void OnMouseDown(CyrozoContext cyrozoContext, Keys keycode)
         {
             // The key is looked up with no modifier, so only unmodified bindings to View.Gesture
             // start a stroke.
@@ -92,7 +92,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             }
         }
 
-        void ToolOfBoxSelect_MouseUp(CyrozoContext cyrozoContext, Keys keycode)
+        void OnMouseUp(CyrozoContext cyrozoContext, Keys keycode)
         {
             KeyBind keyBind = KeyBindManager.Instance.FindBind(Keys.None, keycode);
             if (keyBind == null) return;
