@@ -339,8 +339,8 @@ namespace BRADANIX.Core
         /// </summary>
         public int GetCameraIndex(Camera2D camera2D)
         {
-            int foundedIndex = -1;
-            int indx = 0;
+            int foundIndex = -1;
+            int index = 0;
             foreach (Camera2D p in _cameraList)
             {
                 if (camera2D.ViewX == p.ViewX &&
@@ -349,13 +349,13 @@ namespace BRADANIX.Core
                     camera2D.ScreenX == p.ScreenX &&
                     camera2D.ScreenY == p.ScreenY)
                 {
-                    foundedIndex = indx;
+                    foundIndex = index;
                     break;
                 }
-                ++indx;
+                ++index;
             }
 
-            return foundedIndex;
+            return foundIndex;
         }
 
         /// <summary>

@@ -195,9 +195,7 @@ namespace BRADANIX.Core
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Document));
                 using (FileStream fs = new FileStream(documentFileName, FileMode.Open))
                 {
-                    Document document;
-                    document = new Document();
-                    document = (Document)xmlSerializer.Deserialize(fs);
+                    Document document = (Document)xmlSerializer.Deserialize(fs);
 
                     // Adds the loaded elements into this instance, which is returned.
                     foreach(var element in document.ObjectList)

@@ -73,9 +73,9 @@ namespace BRADANIX.Core
 				try
 				{
 					//アイコンからビットマップ作成
-					Icon iconT = LoadIcon(bitmapFilename);
-					bitmap = iconT.ToBitmap();
-					Win32.DestroyIcon(iconT.Handle);
+					Icon icon = LoadIcon(bitmapFilename);
+					bitmap = icon.ToBitmap();
+					Win32.DestroyIcon(icon.Handle);
 
 					//マップ更新
 					bitmapMap[bitmapFilename] = bitmap;

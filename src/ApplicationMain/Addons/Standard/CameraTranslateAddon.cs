@@ -152,23 +152,23 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             float y = drawerContext.Height - height * CameraManager.Instance._cameraList.Count - 128;
             float weight = 32;
 
-            int indx = 0;
-            foreach (Camera2D cm in CameraManager.Instance._cameraList)
+            int index = 0;
+            foreach (Camera2D camera in CameraManager.Instance._cameraList)
             {
-                string baloon = cm.Element.Name;
-                if (cm == CameraManager.Instance.TargetCamera2D)
+                string cameraName = camera.Element.Name;
+                if (camera == CameraManager.Instance.TargetCamera2D)
                 {
                     // The highlight bar with round ends lies behind the row of the current item.
-                    g.FillRectangle(brushOfKey, weight / 2, y + height * indx, drawerContext.Width - weight / 2, weight);
-                    g.FillEllipse(brushOfKey, 0, y + height * indx, weight, weight);
-                    g.FillEllipse(brushOfKey, drawerContext.Width - weight, y + height * indx, weight, weight);
-                    g.DrawString(baloon, font, brushOfCurrent, width, y + height * indx);
+                    g.FillRectangle(brushOfKey, weight / 2, y + height * index, drawerContext.Width - weight / 2, weight);
+                    g.FillEllipse(brushOfKey, 0, y + height * index, weight, weight);
+                    g.FillEllipse(brushOfKey, drawerContext.Width - weight, y + height * index, weight, weight);
+                    g.DrawString(cameraName, font, brushOfCurrent, width, y + height * index);
                 }
                 else
                 {
-                    g.DrawString(baloon, font, brush, width, y + height * indx);
+                    g.DrawString(cameraName, font, brush, width, y + height * index);
                 }
-                indx++;
+                index++;
             }
 
             font.Dispose();

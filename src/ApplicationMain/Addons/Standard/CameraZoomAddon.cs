@@ -33,7 +33,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             int y = cyrozoContext.documentContext.MousePosition.Y;
             if (x != _x1 || y != _y1)
             {
-                bool flag = false;
+                bool scaled = false;
                 if (_scaleEnable)
                 {
                     _x1 = x;
@@ -49,9 +49,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                     if (newscale > cyrozoContext.CurrentConfiguration.ScaleMax())
                         newscale = cyrozoContext.CurrentConfiguration.ScaleMax();
                     cyrozoContext.CurrentCamera2D.ViewScale = newscale;
-                    flag = true;
+                    scaled = true;
                 }
-                if (flag)
+                if (scaled)
                 {
                     cyrozoContext.screenContext.Refresh();
                 }
@@ -100,10 +100,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                 // toggles; any drag in between leaves the zoom as dragged.
                 if (cyrozoContext.documentContext.MousePosition.X == _x0 && cyrozoContext.documentContext.MousePosition.Y == _y0)
                 {
-                    Camera2D toCamera = new Camera2D();
                     // The target starts as a copy of the current camera so only the scale differs
                     // in the 0.3 second animation.
-                    toCamera = cyrozoContext.CurrentCamera2D.Duplicate();
+                    Camera2D toCamera = cyrozoContext.CurrentCamera2D.Duplicate();
                     // Mode alternates on each toggle, going to 1.0 from mode 0 and to 5.0 from
                     // mode 1, whatever the current scale is.
                     if (_mode == 0)

@@ -15,9 +15,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
         /// </summary>
         public override void Draw(BRADANIX.Core.DrawerContext drawerContext)
         {
-            foreach (NodeDrawer nd in addonContext.NodeList)
+            foreach (NodeDrawer node in addonContext.NodeList)
             {
-                nd.Draw(drawerContext);
+                node.Draw(drawerContext);
             }
         }
     }

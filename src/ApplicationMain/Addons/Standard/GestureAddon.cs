@@ -33,28 +33,28 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
             // Movement built up since the last direction change must exceed 16 pixels on one axis
             // before a new direction is recorded.
             int gestureThreshold = 16;
-            int accentX = 0;
-            int accentY = 0;
+            int movedX = 0;
+            int movedY = 0;
             int last = 0;
             // Starts at 1, so the step from the first point to the second is counted too.
             for (int index = 1; index < bufferIndex; index++)
             {
-                accentX += buffer[index].X - buffer[index - 1].X;
-                accentY += buffer[index].Y - buffer[index - 1].Y;
+                movedX += buffer[index].X - buffer[index - 1].X;
+                movedY += buffer[index].Y - buffer[index - 1].Y;
                 int current = 0;
                 // Vertical movement is checked before horizontal. The same direction is never
                 // recorded twice in a row, and the totals reset after each recorded step.
-                if (last != 3 && accentY > gestureThreshold) current = 3;
-                else if (last != 1 && accentY < -gestureThreshold) current = 1;
-                else if (last != 2 && accentX > gestureThreshold) current = 2;
-                else if (last != 4 && accentX < -gestureThreshold) current = 4;
+                if (last != 3 && movedY > gestureThreshold) current = 3;
+                else if (last != 1 && movedY < -gestureThreshold) current = 1;
+                else if (last != 2 && movedX > gestureThreshold) current = 2;
+                else if (last != 4 && movedX < -gestureThreshold) current = 4;
 
                 if (current != 0 && last != current)
                 {
                     gesture += current;
                     last = current;
-                    accentX = 0;
-                    accentY = 0;
+                    movedX = 0;
+                    movedY = 0;
                 }
             }
             return gesture;

@@ -72,29 +72,29 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
                         Camera2D camera = new Camera2D();
                         camera.Element = element;
                         CameraManager.Instance.Add(camera);
-                        NodeCamera node = new NodeCamera();
-                        node.Setup(cyrozoContext, element);
-                        NodeList.Add(node);
+                        NodeCamera nodeCamera = new NodeCamera();
+                        nodeCamera.Setup(cyrozoContext, element);
+                        NodeList.Add(nodeCamera);
                         break;
                     case "Picture":
-                        NodePicture np = new NodePicture();
-                        np.Setup(cyrozoContext, element);
-                        NodeList.Add(np);
+                        NodePicture nodePicture = new NodePicture();
+                        nodePicture.Setup(cyrozoContext, element);
+                        NodeList.Add(nodePicture);
                         break;
                     case "Shortcut":
-                        NodeShortcut ns = new NodeShortcut();
-                        ns.Setup(cyrozoContext, element);
-                        NodeList.Add(ns);
+                        NodeShortcut nodeShortcut = new NodeShortcut();
+                        nodeShortcut.Setup(cyrozoContext, element);
+                        NodeList.Add(nodeShortcut);
                         break;
                     case "FolderViewer":
-                        NodeFolderViewer nsf = new NodeFolderViewer();
-                        nsf.Setup(cyrozoContext, element);
-                        NodeList.Add(nsf);
+                        NodeFolderViewer nodeFolderViewer = new NodeFolderViewer();
+                        nodeFolderViewer.Setup(cyrozoContext, element);
+                        NodeList.Add(nodeFolderViewer);
                         break;
                     case "Text":
-                        NodeText nsst = new NodeText();
-                        nsst.Setup(cyrozoContext, element);
-                        NodeList.Add(nsst);
+                        NodeText nodeText = new NodeText();
+                        nodeText.Setup(cyrozoContext, element);
+                        NodeList.Add(nodeText);
                         break;
                 }
             }

@@ -11,8 +11,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 	{
 		private Bitmap appIconBmp;
 		private Font font;
-		private Pen p;
-		private string extend;
+		private Pen pen;
+		private string extension;
 		private string fileName;
 
 		private string[] filelist;
@@ -39,16 +39,16 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			hostCyrozoContext = cyrozoContext;
 
 			//1# ロード
-			var Exe = Element.PropertyList["Shortcut"];
-			appIconBmp = cyrozoContext.iconCache.Load(Exe);
+			var folder = Element.PropertyList["Shortcut"];
+			appIconBmp = cyrozoContext.iconCache.Load(folder);
 
-			fileName = System.IO.Path.GetFileName(@"" + Exe);
-			extend = System.IO.Path.GetExtension(@"" + Exe);
-			extend = extend.ToLower();
+			fileName = System.IO.Path.GetFileName(@"" + folder);
+			extension = System.IO.Path.GetExtension(@"" + folder);
+			extension = extension.ToLower();
 
 			//だるいのでここでフォントロードしちゃう
 			font = new Font("MS Pゴシック", 12);
-			p = new Pen(Color.White, 2);
+			pen = new Pen(Color.White, 2);
 
 			//グラフを構築したら
 			RefreshFilelist();
@@ -79,7 +79,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			//テキストサイズ
 			float iconWidth = 0;
-			var fileNameSize = extend == ".ico" ? new SizeF(0,0) : g.MeasureString(fileName, font);
+			var fileNameSize = extension == ".ico" ? new SizeF(0,0) : g.MeasureString(fileName, font);
 
 			//描画
 			if (appIconBmp != null)
@@ -93,7 +93,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 			//文字列
 			//拡張子を除く
-			if(extend != ".ico")
+			if(extension != ".ico")
 			{
 				// Label starts at the 32 px title bar start in DrawFrame, past the icon.
 				g.DrawString(fileName, font, Brushes.White, new RectangleF(x + 32, y, fileNameSize.Width, fileNameSize.Height));
@@ -113,12 +113,12 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 		void DrawFrame(Graphics g, Rectangle rect)
 		{
 			//ブラシなんかをとりあえず3つつくっている
-			SolidBrush    brushA = new SolidBrush(Color.FromArgb(220, 64,  64,  96)); //タイトルバー"アプリアイコンの"下にあるやつ
+			SolidBrush    brushIconBack = new SolidBrush(Color.FromArgb(220, 64,  64,  96)); //タイトルバー"アプリアイコンの"下にあるやつ
 			SolidBrush  brushTitle = new SolidBrush(Color.FromArgb(220, 16, 16, 16)); // rgb(16,16,16) #タイトルバー部
-			SolidBrush    brushB = new SolidBrush(Color.FromArgb(196, 32,  32,  32)); // rgb(32,32,32) #タイトルバー下にある一個ずつのやつ
+			SolidBrush    brushRow = new SolidBrush(Color.FromArgb(196, 32,  32,  32)); // rgb(32,32,32) #タイトルバー下にある一個ずつのやつ
 
 			//アプリアイコンのしたの、タイトルバーの下部
-			g.FillRectangle(brushA, rect.Left, rect.Top, 31, 31);
+			g.FillRectangle(brushIconBack, rect.Left, rect.Top, 31, 31);
 
 			//タイトルバー
 			g.FillRectangle(brushTitle,rect.Left+32,rect.Top, rect.Width - 32, 31);
@@ -128,15 +128,15 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			{
 				// Each file row is 24 px starting 32 px below the top, matching the text rows in
 				// Draw.
-				g.FillRectangle(brushB,rect.Left, rect.Top + 32 + (i+0) * 24, rect.Width, 24);
+				g.FillRectangle(brushRow,rect.Left, rect.Top + 32 + i * 24, rect.Width, 24);
 			}
 
 			//下限
 			g.FillRectangle(brushTitle,rect.Left, rect.Top + 32 + filelist.Length * 24, rect.Width, 8); //ボーダー一緒だeroh
 
-			brushA.Dispose();
+			brushIconBack.Dispose();
 			brushTitle.Dispose();
-			brushB.Dispose();
+			brushRow.Dispose();
 		}
 
 		//フォルダ監視
@@ -188,15 +188,15 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 
 		//////////////////////////////////////////////////////////////
 
-		public void Execute(int y_)
+		public void Execute(int clickY)
 		{
-			// y_ is a document Y coordinate; the row index is (y_ - 32 - y) / 24, e.g. y = 100 and
-			// y_ = 180 give row 2.
-			var y = int.Parse( Element.GetProperty("y") ) + 0;
+			// clickY is a document Y coordinate; the row index is (clickY - 32 - y) / 24, e.g. y = 100
+			// and clickY = 180 give row 2.
+			var y = int.Parse( Element.GetProperty("y") );
 
 			try{
 				//スタートが32pxだから32は除いた
-				var executeIndex = (int)Math.Floor((y_ - 32 - y) / 24.0);
+				var executeIndex = (int)Math.Floor((clickY - 32 - y) / 24.0);
 
 				// A click above the rows or past the last one gives an index out of range, which
 				// is only logged.

@@ -20,20 +20,20 @@ namespace BRADANIX.ApplicationMain.Addons.Standard {
 				return;
 			}
 			
-			int bw = hostcontrol._x0;
-			int bh = hostcontrol._y0;
-			int bwe = hostcontrol._x1;
-			int bhe = hostcontrol._y1;
+			int left = hostcontrol._x0;
+			int top = hostcontrol._y0;
+			int right = hostcontrol._x1;
+			int bottom = hostcontrol._y1;
 			// Ordering the corners is needed because drawing a rectangle with a negative width or
 			// height shows nothing.
-			if(bw>bwe) { int tmp = bw; bw = bwe; bwe = tmp; }
-			if(bh>bhe) { int tmp = bh; bh = bhe; bhe = tmp; }
+			if(left>right) { int tmp = left; left = right; right = tmp; }
+			if(top>bottom) { int tmp = top; top = bottom; bottom = tmp; }
 
 			if(hostcontrol._boxselect_enable) {
 				using(Brush brush = new SolidBrush(Color.FromArgb(64,128,128,255)))
 				using(Pen pen = new Pen(Color.FromArgb(64+160,255,255,255),1)) {
-					drawerContext.graphics.FillRectangle(brush,bw,bh,bwe-bw,bhe-bh);
-					drawerContext.graphics.DrawRectangle(pen,bw,bh,bwe-bw,bhe-bh);
+					drawerContext.graphics.FillRectangle(brush,left,top,right-left,bottom-top);
+					drawerContext.graphics.DrawRectangle(pen,left,top,right-left,bottom-top);
 				}
 			}
 		}

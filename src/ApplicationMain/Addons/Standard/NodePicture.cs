@@ -34,8 +34,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			//#描画
 			if (Picture != null)
 			{
-				RectangleF rectA = new RectangleF(x,y,w,h);
-				g.DrawImage(Picture, rectA);
+				RectangleF rect = new RectangleF(x,y,w,h);
+				g.DrawImage(Picture, rect);
 			}
 
 			//#選択中の状態は、別の絵を描画して差し替えるべきだけど準備できてないし
@@ -48,8 +48,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 					using(Pen pen = new Pen(Color.FromArgb(224,255,255,255)))
 					{
 						//位置もサイズも設定して描画する。
-						g.FillRectangle(brush, x - 0, y - 0, w, h);
-						g.DrawRectangle(pen, x - 0, y - 0, w, h);
+						g.FillRectangle(brush, x, y, w, h);
+						g.DrawRectangle(pen, x, y, w, h);
 					}
 				}
 			}

@@ -9,9 +9,9 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 	{
 		private Bitmap appIconBmp;
 		private Font font;
-		private Pen p;
+		private Pen pen;
 
-		private string extend;
+		private string extension;
 		private string fileName;
 
 		public NodeShortcut()
@@ -23,17 +23,17 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			base.Setup(cyrozoContext, documentElement);
 
 			//1# ロード
-			var Exe = Element.PropertyList["Shortcut"];
+			var shortcut = Element.PropertyList["Shortcut"];
 			// Throws if the element has no "Shortcut" property, as the indexer is used instead of
 			// GetProperty.
-			appIconBmp = cyrozoContext.iconCache.Load(Exe);
+			appIconBmp = cyrozoContext.iconCache.Load(shortcut);
 
-			extend = System.IO.Path.GetExtension(@"" + Exe);
-			extend = extend.ToLower();
+			extension = System.IO.Path.GetExtension(@"" + shortcut);
+			extension = extension.ToLower();
 
 			//だるいのでここでフォントロードしちゃう
 			font = new Font("MS Pゴシック", 12);
-			p = new Pen(Color.White, 2);
+			pen = new Pen(Color.White, 2);
 		}
 
 		public override void Draw(DrawerContext drawerContext)
@@ -52,7 +52,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			//テキストサイズ
 			float iconWidth = 0;
 			// .ico files show only the icon, so their label has zero size and no text is drawn.
-			var fileNameSize = extend == ".ico" ? new SizeF(0,0) : g.MeasureString(fileName, font);
+			var fileNameSize = extension == ".ico" ? new SizeF(0,0) : g.MeasureString(fileName, font);
 
 			//描画
 			if (appIconBmp != null)
@@ -64,11 +64,11 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			//文字列
 			if (select > 0) {
 				// The selection box width is icon plus label text, not the stored "w".
-				g.DrawRectangle(p, x, y, iconWidth + fileNameSize.Width, h); //iconstringサイズとなる
+				g.DrawRectangle(pen, x, y, iconWidth + fileNameSize.Width, h); //iconstringサイズとなる
 			}
 
 			//拡張子を除く
-			if(extend != ".ico")
+			if(extension != ".ico")
 			{
 				g.DrawString(fileName, font, Brushes.White, new RectangleF(x + iconWidth, y, fileNameSize.Width, fileNameSize.Height));
 			}

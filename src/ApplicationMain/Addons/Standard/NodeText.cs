@@ -5,8 +5,8 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 {
 	public class NodeText : NodeDrawer
 	{
-		string name;
-		Pen p;
+		string text;
+		Pen pen;
 		Font font;
 		SizeF size;
 
@@ -18,7 +18,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 		{
 			base.Setup(cyrozoContext, documentElement);
 
-			p = new Pen(Color.White, 2);
+			pen = new Pen(Color.White, 2);
 
 			//効率化しないとPC壊れるのでこちらへ移管
 			font = new Font("MS Pゴシック", 24);
@@ -27,7 +27,7 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 		public override void Draw(DrawerContext drawerContext)
 		{
 			//4# Element.PropertyList["Text"]; って最初に1行で書いちゃう
-			this.name = Element.PropertyList["Text"];
+			this.text = Element.PropertyList["Text"];
 
 			var g = drawerContext.graphics;
 			var x = int.Parse( Element.GetProperty("x") );
@@ -39,13 +39,13 @@ namespace BRADANIX.ApplicationMain.Addons.Standard
 			float iconWidth = 0;
 
 			//文字列
-			size = g.MeasureString ( name, font );
+			size = g.MeasureString ( text, font );
 
 			if (select > 0) {
-				g.DrawRectangle(p, x, y, iconWidth + size.Width, h); //iconstringサイズとなる
+				g.DrawRectangle(pen, x, y, iconWidth + size.Width, h); //iconstringサイズとなる
 			}
 
-			g.DrawString(this.name,font,Brushes.White,new RectangleF(x + iconWidth, y, size.Width, size.Height));
+			g.DrawString(this.text,font,Brushes.White,new RectangleF(x + iconWidth, y, size.Width, size.Height));
 		}
 	}
 }
