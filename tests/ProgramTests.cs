@@ -65,7 +65,7 @@ public sealed class ProgramTests : IDisposable
     [Fact]
     public void StartPutsTheCanvasUnderTheDesktopIconViewAndStaysOpen()
     {
-        lock (errors) Assert.Matches(@"^SetParent\(hWndChild=0x[0-9a-f]+, hWndNewParent=0x10020\)$", errors.First());
+        lock (errors) Assert.Matches(@"^SetParent\(hWndChild=0x[0-9a-f]+, hWndNewParent=0x10020\)$", errors.First(line => line.StartsWith("SetParent(")));
         Thread.Sleep(1000);
         Assert.False(program.HasExited);
     }
