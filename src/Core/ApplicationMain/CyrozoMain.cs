@@ -43,7 +43,7 @@ namespace BRADANIX.Core.ApplicationMain
             ///--------------------------------------------------------
             /// コマンドラインから設定を上書きする。
             ///--------------------------------------------------------
-            String DocumentFilePath = (initArgs.Length >= 2) ? initArgs[1] : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+@"\cyrozo\"+ @"worldmemory.xml";
+            String DocumentFilePath = (initArgs.Length >= 2) ? initArgs[1] : configuration.DocumentFile;
             // DocumentPath has no trailing separator, so the two paths below add one; for a
             // default file under AppData\cyrozo, ImagePath ends in "cyrozo\Images\".
             String DocumentPath = Path.GetDirectoryName(Path.GetFullPath(DocumentFilePath));
@@ -66,7 +66,7 @@ namespace BRADANIX.Core.ApplicationMain
             // These settings fill the host form's client area and keep the control resized with
             // the form through the anchor.
             this.nodeGraphControl1.AllowDrop = true;
-            nodeGraphControl1.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
+            nodeGraphControl1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             nodeGraphControl1.BackColor = System.Drawing.Color.FromArgb(64, 64, 64);
             nodeGraphControl1.BackgroundImageLayout = ImageLayout.Zoom;
             nodeGraphControl1.Location = new System.Drawing.Point(0, 0);
@@ -90,7 +90,7 @@ namespace BRADANIX.Core.ApplicationMain
             DocumentElement cameraElement = new DocumentElement { Name = "CurrentCamera2D", ClassName = "Camera2D" };
             // The camera starts at scale 1 on canvas origin, with its screen anchor at the
             // control's centre; an 800 by 600 control gives ScreenX 400 and ScreenY 300.
-            Camera2D camera_2d = new Camera2D() { Element = cameraElement, ViewScale = 1.0f, ViewX = 0f, ViewY = 0f, ScreenX = nodeGraphControl1.Width / 2, ScreenY = nodeGraphControl1.Height / 2 };
+            Camera2D camera2D = new Camera2D() { Element = cameraElement, ViewScale = 1.0f, ViewX = 0f, ViewY = 0f, ScreenX = nodeGraphControl1.Width / 2, ScreenY = nodeGraphControl1.Height / 2 };
 
             ///--------------------------------------------------------
             /// 描画の制御オブジェクトの作成
@@ -98,14 +98,12 @@ namespace BRADANIX.Core.ApplicationMain
             DrawerManager drawerManager = new DrawerManager();
             drawerManager.control = nodeGraphControl1;
 
-            // This second manager is not given the control and is never placed in the context.
-            DrawerManager guiDrawerManager = new DrawerManager();
 
             ///--------------------------------------------------------
             /// カメラのコントローラーの作成
             ///--------------------------------------------------------
             CameraController cameraController = new CameraController();
-            cameraController.camera2D = camera_2d;
+            cameraController.camera2D = camera2D;
 
             ///--------------------------------------------------------
             /// コントロールのイベント監視オブジェクトの作成
@@ -116,7 +114,7 @@ namespace BRADANIX.Core.ApplicationMain
             /// ビットマップキャッシュを作成
             ///--------------------------------------------------------
             BitmapCache bitmapCache = new BitmapCache();
-            bitmapCache.ImagePath = @configuration.ImagePath;
+            bitmapCache.ImagePath = configuration.ImagePath;
             ///--------------------------------------------------------
             /// 画面のコンテキスト
             ///--------------------------------------------------------
@@ -135,7 +133,7 @@ namespace BRADANIX.Core.ApplicationMain
             cyrozoContext.CurrentConfiguration = configuration;
             cyrozoContext.documentContext = documentContext;
             cyrozoContext.cameraController = cameraController;
-            cyrozoContext.CurrentCamera2D = camera_2d;
+            cyrozoContext.CurrentCamera2D = camera2D;
             cyrozoContext.CommandManager = CommandManager.Instance;
             cyrozoContext.controlEventObserver = controlEventObserver;
             cyrozoContext.DrawerManager = drawerManager;
@@ -191,7 +189,7 @@ namespace BRADANIX.Core.ApplicationMain
 
         private void DocumentSave()
         {
-            cyrozoContext.documentContext.document.Serialize(@configuration.DocumentFile);
+            cyrozoContext.documentContext.document.Serialize(configuration.DocumentFile);
         }
         /// <summary>
         /// コマンドの初期化
